@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Linq;
+using DatabaseCommonTools;
+using System.Data.SQLite;
+
+internal sealed class PathNormalizationUpgradeModule : IDatabaseUpgradeModule
+{
+    public void RunUpgrade(SQLiteConnection connection)
+    {
+        Dictionary<int, string> segments;
+
+        using (SQLiteCommand command = connection.CreateCommand())
+        {
+            command.CommandText = "SELECT * FROM Segments;";
+
+            var segmentsLocal = new Dictionary<int, string>();
+            using (SQLiteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    if (reader.GetString(8).Contains(@"\"))
+                    {
+                        segmentsLocal.Add(reader.GetInt32(0), reader.GetString(8).Split(new[] { '\\' }).Last());
+                    }
+                }
+            }
+            segments = segmentsLocal;
+        }
+        foreach (var segmentid in segments.Keys)
+        {
+            using (SQLiteCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "UPDATE Segments SET Name = @name WHERE ID = @id;";
+                command.Parameters.AddWithValue("@name", segments[segmentid]);
+                command.Parameters.AddWithValue("@id", segmentid);
+                command.ExecuteNonQuery();
+            }
+        }
+    }
+}

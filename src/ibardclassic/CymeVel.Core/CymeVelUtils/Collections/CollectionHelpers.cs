@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+internal static class CollectionHelpers
+{
+    internal static bool HasElements<T>(List<T> list)
+    {
+        if (list == null)
+        {
+            throw new ArgumentNullException(); 
+        }
+        return list.Count != 0;
+    }
+}
