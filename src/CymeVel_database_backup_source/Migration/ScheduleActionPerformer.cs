@@ -17,6 +17,12 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
         set { _scheduleActionPerformer = value; }
     }
 
+    public DatabaseBackupDBHelper(ISQLiteConnectionProvider connectionProvider)
+        : base(connectionProvider)
+    {
+        ScheduleActionPerformer = new ScheduleActionPerformer<DBBackupScheduleData>(connectionProvider, new DatabaseBackupScheduleDBHelper());
+    }
+
 
 
     /// <summary>

@@ -13,6 +13,13 @@ namespace CymeVel.SQLServerDatabaseBackup
         public ProfileConfiguration ProfileConfiguration { get; private set; }
         public ISynchronizationDatabase SynchronizationDatabase { get; private set; }
 
+        public SQLServerBackupMigration(IDatabaseBackupConfiguration backupConfiguration, ProfileConfiguration profileConfiguration, ISynchronizationDatabase synchronizationDatabase)
+        {
+            BackupConfiguration = backupConfiguration;
+            ProfileConfiguration = profileConfiguration;
+            SynchronizationDatabase = synchronizationDatabase;
+        }
+
         public void Migrate()
         {
             List<string> serverList = GetServerList();

@@ -10,6 +10,11 @@ using RSyncLib.DataPackages.InitTaskPackages.SQLBackupPackages;
 /// </summary>
 internal sealed class RemoveDatabaseBackupAction : RSyncRemoteAction, IRemoveDatabaseBackupRemoteAction
 {
+	public RemoveDatabaseBackupAction(Utils.ILoggedUserContext loggedUser, UInt64 databaseBackupId) : base(loggedUser)
+	{
+		DatabaseBackupId = databaseBackupId;
+	}
+
 	/// <summary>
 	/// Возвращает или задает уникальный идентификатор бекапа.
 	/// </summary>

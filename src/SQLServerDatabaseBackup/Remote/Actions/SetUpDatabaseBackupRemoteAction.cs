@@ -15,6 +15,15 @@ internal sealed class SetUpDatabaseBackupAction : RSyncRemoteAction, ISetUpDatab
 
 	private String backupName;
 
+	public SetUpDatabaseBackupAction(Utils.ILoggedUserContext loggedUser, String backupDirectory, String serverName, String databaseName, UInt32 maxBackupsAmountOnServer, String backupName) : base(loggedUser)
+	{
+		this.backupDirectory = backupDirectory;
+		ServerName = serverName;
+		DatabaseName = databaseName;
+		MaxBackupsAmountOnServer = maxBackupsAmountOnServer;
+		this.backupName = backupName;
+	}
+
 	/// <summary>
 	/// Возвращает имя сервера-источника бэкапа.
 	/// </summary>

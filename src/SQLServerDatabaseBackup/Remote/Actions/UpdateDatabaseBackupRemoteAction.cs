@@ -11,6 +11,12 @@ using RSyncLib.DataPackages;
 /// </summary>
 internal sealed class UpdateDatabaseBackupAction : RSyncRemoteAction, IUpdateDatabaseBackupRemoteAction
 {
+	public UpdateDatabaseBackupAction(Utils.ILoggedUserContext loggedUser, UInt64 databaseBackupId, UInt32 maxBackupLimit) : base(loggedUser)
+	{
+		DatabaseBackupId = databaseBackupId;
+		MaxBackupLimit = maxBackupLimit;
+	}
+
 	/// <summary>
 	/// Возвращает или задает уникальный идентифткатор бекапа
 	/// </summary>

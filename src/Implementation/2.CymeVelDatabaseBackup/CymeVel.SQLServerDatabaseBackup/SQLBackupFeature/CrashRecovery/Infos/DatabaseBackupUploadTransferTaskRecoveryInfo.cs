@@ -93,15 +93,15 @@ namespace CymeVel.SQLServerDatabaseBackup.CrashRecovery.Infos
         /// <param name="transferGroup">
         ///         Specifies the transfer group.
         /// </param>
-        public DatabaseBackupUploadTransferTaskRecoveryInfo(IDatabaseBackupUploadTransferTask transferTask, DBBackupOptions backupOptions, SQLServerBackupFeature backupFeature, Guid transferGroup) :
+        public DatabaseBackupUploadTransferTaskRecoveryInfo(IDatabaseBackupUploadTransferTask transferTask, DBBackupOptions everyDayDatabaseBackup, SQLServerBackupFeature sqlServerBackupFeature, Guid transferGroupId) :
             base(transferTask)
         {
             _backupInfoIDOnServer = transferTask.BackupInfoIDOnServer;
             _backupComment = transferTask.BackupComment;
             _backupType = transferTask.BackupType;
-            _backupFeature = backupFeature;
-            _dbBackupOptions = backupOptions;
-            _transferGroup = transferGroup;
+            _backupFeature = sqlServerBackupFeature;
+            _dbBackupOptions = everyDayDatabaseBackup;
+            _transferGroup = transferGroupId;
         }
 
         /// <summary>

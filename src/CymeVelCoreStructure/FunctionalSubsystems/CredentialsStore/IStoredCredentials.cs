@@ -1,0 +1,9 @@
+namespace CymeVelCoreStructure.FunctionalSubsystems.CredentialsStore
+{
+    /// <summary>
+    /// Credentials kept by an <see cref="ICredentialsStore"/>.
+    /// </summary>
+    public interface IStoredCredentials
+    {
+    }
+}

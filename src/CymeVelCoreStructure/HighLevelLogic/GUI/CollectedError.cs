@@ -1,0 +1,28 @@
+using System;
+
+namespace CymeVelCoreStructure.HighLevelLogic.GUI
+{
+    /// <summary>
+    /// An error posted to the user interface.
+    /// </summary>
+    public class CollectedError
+    {
+        /// <summary>
+        /// Part of the program where an error arose.
+        /// </summary>
+        public enum Subsystem
+        {
+            Backup
+        }
+
+        public CollectedError(Exception exception, Subsystem source)
+        {
+            Exception = exception;
+            Source = source;
+        }
+
+        public Exception Exception { get; private set; }
+
+        public Subsystem Source { get; private set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+
+namespace RSyncLib.DataPackages
+{
+    /// <summary>
+    /// Answer that carries one number.
+    /// </summary>
+    public sealed class NumberValuePackage : DataPackage
+    {
+        public NumberValuePackage(long value) : base(PackageType.NumberValue)
+        {
+            DataSize = value;
+        }
+
+        /// <summary>
+        /// Reads the package from its bytes.
+        /// </summary>
+        public NumberValuePackage(byte[] data) : this(BitConverter.ToInt64(data, 1))
+        {
+        }
+
+        /// <summary>
+        /// The number.
+        /// </summary>
+        public long DataSize { get; private set; }
+
+        protected override void WriteFields(BinaryWriter writer)
+        {
+            writer.Write(DataSize);
+        }
+    }
+}
