@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Reflection;
+using CymeVel.SQLServerDatabaseBackup;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    public class SmoWrapperFactoryTests
+    {
+        [Fact]
+        public void InitializeLoadsTheWrapperBesideTheProgramAndSelectsTheNewestThatLoads()
+        {
+            Environment.SetEnvironmentVariable("CYMEVEL_SQLSERVER_ROOT", Path.GetTempPath());
+            var factory = new SmoWrapperFactory();
+            factory.Initialize();
+            factory.Register(FakeWrapper.Create(99, false));
+            Assert.Equal("FolderSmoWrapper", factory.Wrapper.GetType().Name);
+
+            var newer = new SmoWrapperFactory();
+            newer.Initialize();
+            ISmoWrapper loading = FakeWrapper.Create(99, true);
+            newer.Register(loading);
+            Assert.Same(loading, newer.Wrapper);
+        }
+
+        public class FakeWrapper : DispatchProxy
+        {
+            private int version;
+            private bool loads;
+
+            public static ISmoWrapper Create(int version, bool loads)
+            {
+                ISmoWrapper wrapper = Create<ISmoWrapper, FakeWrapper>();
+                ((FakeWrapper)(object)wrapper).version = version;
+                ((FakeWrapper)(object)wrapper).loads = loads;
+                return wrapper;
+            }
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                return targetMethod.Name == "get_Version" ? (object)version : loads;
+            }
+        }
+    }
+}
