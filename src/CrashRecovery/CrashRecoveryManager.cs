@@ -106,7 +106,7 @@ namespace CrashRecovery
                 foreach (Pair<ICrashRecoveryInfo, long> entry in GetInfoCollection())
                 {
                     var attribute = (CrashRecoveryCycleAttribute)Attribute.GetCustomAttribute(entry.Key.GetType(), typeof(CrashRecoveryCycleAttribute));
-                    if (attribute == null || (attribute.RecoveryCycleTypes & cycleTypes) == 0)
+                    if (attribute == null || (attribute.RecoveryCycleTypes & cycleTypes) == 0 || !File.Exists(GetPath(entry.Value)))
                         continue;
                     ITransferToken token = null;
                     try

@@ -12,6 +12,11 @@ namespace Utils
         private static string logFilePath;
 
         /// <summary>
+        /// Where each line is shown too, when set (the console of the program's start).
+        /// </summary>
+        public static TextWriter Echo { get; set; }
+
+        /// <summary>
         /// Sets the log file.
         /// </summary>
         public static void Init(string path)
@@ -48,6 +53,8 @@ namespace Utils
                     Console.Error.Write(line);
                 else
                     File.AppendAllText(logFilePath, line);
+                if (Echo != null)
+                    Echo.Write(line);
             }
         }
     }
