@@ -286,23 +286,10 @@ namespace WelvoDor.DBHelpers
                UPDATE 
                    databasebackup
                SET
-                   server = ?,
-                   databasename = ?,
-                   userloginauthorization = ?,
-                   login = ?,
-                   password = ?,
-                   temporarylocalpath = ?,
-                   targetpathonCymevel = ?,
-                   forcefullbackup = ?,
-                   lastbackuptime = ?,
-                   maxincrementalbackupsamount = ?,
-                   incrementalbackupsamountsincelastfull = ?,
-                   idonserver = ?,
-                   compression = ?,
-                   lastbackupstarttime = ?,
-                   encryption = ?
+                   compression = @userloginauthorization
                WHERE
-                   id = ?
+                   databasename = @password
+                   AND server = @scheduleid
                ;";
 
             command.CommandText = statmentText;
@@ -599,14 +586,12 @@ namespace WelvoDor.DBHelpers
         {
             const string statmentText = @"
                 UPDATE
-                    scheduleinformation
+                    databasebackup
                 SET
-                    userloginauthorization = ?,
-                    login = ?,
-                    password = ?
+                    encryption = @userloginauthorization
                 WHERE
-                    scheduleid IS NULL
-                    OR scheduleid = ?
+                    databasename = @password
+                    AND server = @scheduleid
                 ;";
 
             command.CommandText = statmentText;
