@@ -15,7 +15,13 @@ namespace RSyncLib.DataPackages
         UpdateDatabaseBackup,
         RemoveDatabaseBackup,
         UpdateDatabaseBackupSchedule,
-        AddDatabaseBackupFile
+        AddDatabaseBackupFile,
+        PersistSchedule,
+        FindDatabaseBackup,
+        FindElement,
+        MakeFolders,
+        RemoveElements,
+        OverwriteFile
     }
 
     /// <summary>

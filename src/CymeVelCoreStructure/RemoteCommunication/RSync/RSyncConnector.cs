@@ -1,11 +1,13 @@
+using System.IO;
 using System.Net.Sockets;
 using CymeVelCoreStructure.RemoteCommunication.Actions;
+using CymeVelCoreStructure.RemoteCommunication.Exceptions.RSyncExceptions;
 using RSyncLib;
 
 namespace CymeVelCoreStructure.RemoteCommunication.RSync
 {
     /// <summary>
-    /// Connects to the storage server over TCP, one connection a session.
+    /// Connects to the storage server over TCP, one connection a session; a failed connection is an <see cref="RSyncServerInternalException"/>.
     /// </summary>
     public sealed class RSyncConnector : IRSyncConnector
     {
@@ -20,7 +22,14 @@ namespace CymeVelCoreStructure.RemoteCommunication.RSync
 
         public IActionSession CreateSingleActionSession()
         {
-            return new SingleActionSession(new TcpClient(host, port));
+            try
+            {
+                return new SingleActionSession(new TcpClient(host, port));
+            }
+            catch (SocketException ex)
+            {
+                throw new RSyncServerInternalException(ex);
+            }
         }
 
         private sealed class SingleActionSession : IActionSession
@@ -34,7 +43,14 @@ namespace CymeVelCoreStructure.RemoteCommunication.RSync
 
             public void PerformAction(IRemoteAction action)
             {
-                action.Perform(new PackageOrientedStream(client.GetStream()));
+                try
+                {
+                    action.Perform(new PackageOrientedStream(client.GetStream()));
+                }
+                catch (IOException ex)
+                {
+                    throw new RSyncServerInternalException(ex);
+                }
             }
 
             public void Dispose()

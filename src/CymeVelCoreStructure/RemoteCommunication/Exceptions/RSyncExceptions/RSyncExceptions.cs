@@ -44,5 +44,9 @@ namespace CymeVelCoreStructure.RemoteCommunication.Exceptions.RSyncExceptions
         public RSyncServerInternalException(string message) : base(message)
         {
         }
+
+        public RSyncServerInternalException(Exception innerException) : base(innerException.Message, innerException)
+        {
+        }
     }
 }
