@@ -4,9 +4,9 @@ using DatabaseCommonTools;
 namespace CymeVelCoreStructure.FunctionalSubsystems.LocalDBManagement
 {
     /// <summary>
-    /// The profile's synchronization database in SQLite: schedules and filters, created with a default of each.
+    /// The profile's synchronization database in SQLite: schedules and filters, created with a default of each; also its handles manager.
     /// </summary>
-    public class SynchronizationDatabase : ISynchronizationDatabase
+    public class SynchronizationDatabase : ISynchronizationDatabase, CymeVelCoreStructure.HighLevelLogic.SynchronizationDatabaseWrapper.ISynchronizationDatabaseHandlesManager
     {
         private const string CreationScript =
             "CREATE TABLE schedules (ID INTEGER PRIMARY KEY, NAME TEXT NOT NULL);"
