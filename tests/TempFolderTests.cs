@@ -22,7 +22,7 @@ namespace BackEnd.Tests
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Directory.Delete(Folder, true);
         }
