@@ -68,6 +68,7 @@ namespace CymeVel.SQLServerDatabaseBackup
             new SQLServerBackupMigration(Feature.BackupConfiguration, profile, synchronizationDatabase).Migrate();
             CrashRecoveryManager.Initialize(Feature, tasksManager, statistics, accessManager, new UploadOverwriteDecisionProvider(gui));
             CrashRecoveryManager.RunRecoveryCycle(CrashRecoveryCycleType.KindOfUserAction | CrashRecoveryCycleType.DatabaseBackups);
+            WaitForUploads();
             chronRunner = new ChronRunner(Feature.BackgroundTask, RetryManager);
             chronRunner.Start();
         }
@@ -152,6 +153,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                         CymeVelVisualRemotePath.Wrap(words[3]), 0, uint.Parse(words[5]), words[6] == "1", words[7] == "1", null), guiCtx);
                     break;
                 case "add-all":
+                    GetServerTask(words[1]);
                     Feature.AddNewDatabasesBackups(words[1], new WildcardFileFilter(0, words[2]), guiCtx);
                     break;
                 case "edit":
@@ -161,9 +163,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                     Feature.RemoveDatabaseBackupTask(GetTask(words));
                     break;
                 case "server":
-                    var serverTask = (ServerBackupTask)Feature.BackupConfiguration.GetServerTask(words[1]);
-                    if (serverTask == null)
-                        throw new ArgumentException("No server task for " + words[1]);
+                    var serverTask = GetServerTask(words[1]);
                     serverTask.MaxBackupsOnServer = uint.Parse(words[2]);
                     serverTask.MaxIncrementalBackupsAmount = uint.Parse(words[3]);
                     serverTask.Compression = words[4] == "1";
@@ -192,6 +192,14 @@ namespace CymeVel.SQLServerDatabaseBackup
                     return;
             }
             output.WriteLine("ok");
+        }
+
+        private ServerBackupTask GetServerTask(string server)
+        {
+            var serverTask = (ServerBackupTask)Feature.BackupConfiguration.GetServerTask(server);
+            if (serverTask == null)
+                throw new ArgumentException("No server task for " + server);
+            return serverTask;
         }
 
         private IDatabaseBackupTask GetTask(string[] words)
