@@ -80,7 +80,7 @@ namespace CymeVel.StorageServerStandIn
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
             }
         }

@@ -182,6 +182,7 @@ namespace CymeVel.SQLServerDatabaseBackup.CrashRecovery.Infos
             {
                 Logger.WriteText(_backupFeature.LoggedUserContext, "Backup file '{0}' does not exist and will be deleted from server.", path);
                 _backupFeature.RemoveVisualRemotePath(this.RemotePath);
+                crashRecoveryHandle.Remove();
                 _databaseBackupPerformer.SynchronizeNow(_backupInfoIDOnServer, _dbBackupOptions, group, base.GuiContext);
                 return false;
             }
