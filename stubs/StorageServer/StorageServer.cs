@@ -80,7 +80,7 @@ namespace CymeVel.StorageServerStandIn
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception ex) when (ex is SocketException || ex is InvalidOperationException)
             {
             }
         }
