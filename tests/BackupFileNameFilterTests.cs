@@ -4,6 +4,9 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
+    /// <summary>
+    /// The names of backup files.
+    /// </summary>
     public class BackupFileNameFilterTests
     {
         [Fact]

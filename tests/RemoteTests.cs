@@ -151,6 +151,9 @@ namespace BackEnd.Tests
             }
         }
 
+        /// <summary>
+        /// Schedule names made from their ids.
+        /// </summary>
         private sealed class Schedules : ISynchronizationDatabase
         {
             public string GetScheduleName(long scheduleId)

@@ -6,6 +6,9 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
+    /// <summary>
+    /// Loading and selection of the SMO wrapper.
+    /// </summary>
     public class SmoWrapperFactoryTests
     {
         [Fact]
@@ -24,6 +27,9 @@ namespace BackEnd.Tests
             Assert.Same(loading, newer.Wrapper);
         }
 
+        /// <summary>
+        /// A wrapper of a given version that loads or not.
+        /// </summary>
         public class FakeWrapper : DispatchProxy
         {
             private int version;

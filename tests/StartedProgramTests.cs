@@ -68,6 +68,9 @@ namespace BackEnd.Tests
         }
     }
 
+    /// <summary>
+    /// The started program backs a database up.
+    /// </summary>
     public class ProgramTests : StartedProgramTests
     {
         [Fact]

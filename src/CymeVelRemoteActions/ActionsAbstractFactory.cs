@@ -38,7 +38,7 @@ namespace CymeVelRemoteActions
             string contentType, FileStream fileStream, RemoteFileDescription remoteFileDescription)
         {
             remoteFileDescription.CompressPackages = compression.EnsureAvaliability(remoteFileDescription.CompressPackages);
-            return new OverwriteFileRemoteAction(context, existingId, localModificationDate, attributes, selectedDLRa, contentType, fileStream,
+            return new OverwriteFileRemoteAction(context, existingId, localModificationDate, attributes, contentType, fileStream,
                 remoteFileDescription, decorators.GetProvider(remoteFileDescription.Encryption));
         }
 

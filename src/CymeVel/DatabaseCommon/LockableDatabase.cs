@@ -52,6 +52,9 @@ namespace CymeVel.DatabaseCommon
             });
         }
 
+        /// <summary>
+        /// A write lock taken at most once by its holder.
+        /// </summary>
         private sealed class DatabaseLock : IDatabaseLock
         {
             private readonly object _writeLock;
@@ -68,15 +71,6 @@ namespace CymeVel.DatabaseCommon
                 {
                     Monitor.Enter(_writeLock);
                     _held = true;
-                }
-            }
-
-            public void Release()
-            {
-                if (_held)
-                {
-                    _held = false;
-                    Monitor.Exit(_writeLock);
                 }
             }
         }

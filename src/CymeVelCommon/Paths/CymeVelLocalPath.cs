@@ -66,11 +66,6 @@ namespace CymeVelCommon.Paths
             return FullPath.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return FullPath;
-        }
-
         public static bool operator ==(CymeVelLocalPath left, CymeVelLocalPath right)
         {
             return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);

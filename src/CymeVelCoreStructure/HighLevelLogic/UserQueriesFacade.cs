@@ -43,6 +43,9 @@ namespace CymeVelCoreStructure.HighLevelLogic
             }
         }
 
+        /// <summary>
+        /// The element found at a path, and its own handle.
+        /// </summary>
         private sealed class Element : IFileSystemHandle, IFileSystemElement
         {
             public Element(long? databaseId)

@@ -23,7 +23,7 @@ namespace CymeVelCoreStructure.TaskScheduler
 
         public ScheduleDescriptor GetSchedule(long scheduleId)
         {
-            return new ScheduleDescriptor(scheduleId, synchronizationDatabase.GetScheduleName(scheduleId));
+            return new ScheduleDescriptor(synchronizationDatabase.GetScheduleName(scheduleId));
         }
 
         public void Persist(ScheduleDescriptor schedule)

@@ -100,8 +100,8 @@ namespace CymeVelRemoteActions.TransferTasks
             {
                 using (IFileSystemHandle handle = _userQueries.GetFileSystemHandle(RemotePath))
                 {
-                    IFileSystemElement existing = handle == null ? null : handle.GetElement();
-                    if (existing == null || existing.DatabaseId == null)
+                    IFileSystemElement existing = handle.GetElement();
+                    if (existing.DatabaseId == null)
                     {
                         Perform(connector, CreateAddNewElementUploadAction(GetFolderId(connector, actionsFactory), _fsInfo, _selectedRA));
                     }
@@ -173,8 +173,7 @@ namespace CymeVelRemoteActions.TransferTasks
         {
             using (IFileSystemHandle handle = _userQueries.GetFileSystemHandle(path))
             {
-                IFileSystemElement element = handle == null ? null : handle.GetElement();
-                return element == null ? null : element.DatabaseId;
+                return handle.GetElement().DatabaseId;
             }
         }
 

@@ -20,7 +20,6 @@ namespace Utils.Chronic
 
         public void Start()
         {
-            stopped.Reset();
             foreach (ChronServant servant in servants)
             {
                 var thread = new Thread(() => Loop(servant)) { IsBackground = true, Name = servant.Name };
@@ -37,7 +36,6 @@ namespace Utils.Chronic
             stopped.Set();
             foreach (Thread thread in threads)
                 thread.Join();
-            threads.Clear();
         }
 
         private void Loop(ChronServant servant)

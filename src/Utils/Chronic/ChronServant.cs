@@ -11,18 +11,12 @@ namespace Utils.Chronic
         {
             FirstTime = firstTime;
             Interval = interval;
-            Type = type;
-            RestDelayStrategy = restDelayStrategy;
             Name = name;
         }
 
         public DateTime FirstTime { get; private set; }
 
         public TimeSpan Interval { get; private set; }
-
-        public ChronType Type { get; private set; }
-
-        public ServantRestDelayStrategy RestDelayStrategy { get; private set; }
 
         public string Name { get; private set; }
 

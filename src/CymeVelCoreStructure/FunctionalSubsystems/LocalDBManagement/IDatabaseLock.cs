@@ -1,10 +1,9 @@
 namespace CymeVelCoreStructure.FunctionalSubsystems.LocalDBManagement
 {
     /// <summary>
-    /// A write lock of a local database, held until released.
+    /// A write lock of a local database.
     /// </summary>
     public interface IDatabaseLock
     {
-        void Release();
     }
 }

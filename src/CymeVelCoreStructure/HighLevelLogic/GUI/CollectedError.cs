@@ -15,14 +15,11 @@ namespace CymeVelCoreStructure.HighLevelLogic.GUI
             Backup
         }
 
-        public CollectedError(Exception exception, Subsystem source)
+        public CollectedError(Exception exception)
         {
             Exception = exception;
-            Source = source;
         }
 
         public Exception Exception { get; private set; }
-
-        public Subsystem Source { get; private set; }
     }
 }

@@ -11,20 +11,6 @@ namespace CymeVelCoreStructure.HighLevelLogic.GUI
     {
         private readonly List<CollectedError> errors = new List<CollectedError>();
 
-        /// <summary>
-        /// The posted errors not cleared since.
-        /// </summary>
-        public CollectedError[] Errors
-        {
-            get
-            {
-                lock (errors)
-                {
-                    return errors.ToArray();
-                }
-            }
-        }
-
         public IGui GetGui(GuiProviderContext context)
         {
             return this;
@@ -34,10 +20,9 @@ namespace CymeVelCoreStructure.HighLevelLogic.GUI
         {
             lock (errors)
             {
-                errors.Add(new CollectedError(exception, subsystem));
+                errors.Add(new CollectedError(exception));
             }
             Logger.WriteText("{0} error: {1}", subsystem, exception.Message);
-            Console.WriteLine("{0} error: {1}", subsystem, exception.Message);
         }
 
         public void PostExceptionNotRaised(Type exceptionType)

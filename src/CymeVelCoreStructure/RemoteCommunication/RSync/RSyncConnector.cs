@@ -32,6 +32,9 @@ namespace CymeVelCoreStructure.RemoteCommunication.RSync
             }
         }
 
+        /// <summary>
+        /// A session over one TCP connection.
+        /// </summary>
         private sealed class SingleActionSession : IActionSession
         {
             private readonly TcpClient client;

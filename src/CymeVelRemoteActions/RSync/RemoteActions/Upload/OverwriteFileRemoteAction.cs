@@ -13,8 +13,8 @@ namespace CymeVelRemoteActions.RSync.RemoteActions.Upload
     internal sealed class OverwriteFileRemoteAction : AddFileRemoteAction
     {
         public OverwriteFileRemoteAction(global::Utils.ILoggedUserContext loggedUserContext, long existingId, DateTime localModificationDate, byte attributes,
-            bool selectedDLRa, string contentType, FileStream fileStream, RemoteFileDescription remoteFileDescription, StreamDecoratorProvider streamDecoratorProvider)
-            : base(loggedUserContext, existingId, null, localModificationDate, attributes, selectedDLRa, contentType, fileStream, remoteFileDescription, streamDecoratorProvider)
+            string contentType, FileStream fileStream, RemoteFileDescription remoteFileDescription, StreamDecoratorProvider streamDecoratorProvider)
+            : base(loggedUserContext, existingId, null, localModificationDate, attributes, false, contentType, fileStream, remoteFileDescription, streamDecoratorProvider)
         {
         }
 

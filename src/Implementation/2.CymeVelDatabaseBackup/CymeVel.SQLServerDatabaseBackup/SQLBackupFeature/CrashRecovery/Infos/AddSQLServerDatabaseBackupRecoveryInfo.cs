@@ -24,11 +24,6 @@ namespace CymeVel.SQLServerDatabaseBackup.CrashRecovery.Infos
         private readonly uint _maxBackups;
 
         /// <summary>
-        ///     Stores the GUI context of the operation.
-        /// </summary>
-        private readonly GuiProviderContext _guiContext;
-
-        /// <summary>
         ///     Stores the backup feature for this backup operation.
         /// </summary>
         [NonSerialized]
@@ -41,7 +36,6 @@ namespace CymeVel.SQLServerDatabaseBackup.CrashRecovery.Infos
         {
             _backupToAdd = backupTask;
             _maxBackups = maxBackups;
-            _guiContext = guiCtx;
         }
 
         /// <summary>
@@ -57,8 +51,6 @@ namespace CymeVel.SQLServerDatabaseBackup.CrashRecovery.Infos
         /// </summary>
         public BehaviourAfterRecovery Recover(ICrashRecoveryInfoHandle crashRecoveryHandle)
         {
-            if (_backupToAdd == null || _backupFeature == null)
-                throw new NullReferenceException("Object is not initialized.");
             var feature = (SQLServerBackupFeature)_backupFeature;
             IDatabaseBackupTask task = feature.EnsureTask(_backupToAdd);
             task.BackupInfoIdOnServer = feature.EnsureBackupRecord(task.Server, task.DatabaseName, _maxBackups, _backupToAdd.ScheduleId);
