@@ -52,9 +52,6 @@ namespace CymeVel.DatabaseCommon
             });
         }
 
-        /// <summary>
-        /// A write lock taken at most once by its holder.
-        /// </summary>
         private sealed class DatabaseLock : IDatabaseLock
         {
             private readonly object _writeLock;
@@ -71,6 +68,15 @@ namespace CymeVel.DatabaseCommon
                 {
                     Monitor.Enter(_writeLock);
                     _held = true;
+                }
+            }
+
+            public void Release()
+            {
+                if (_held)
+                {
+                    _held = false;
+                    Monitor.Exit(_writeLock);
                 }
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CymeVel.SQLServerDatabaseBackup.BackupConfiguration;
 using CymeVelCoreStructure.DataElements;
 using CymeVelCoreStructure.FunctionalSubsystems.CredentialsStore;
+using CymeVelCoreStructure.FunctionalSubsystems.LocalDBManagement;
 
 namespace CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup
 {
@@ -23,7 +24,13 @@ namespace CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup
 
         void UpdateTaskData(IDatabaseBackupTask task);
 
+        void UpdateLastBackupInfoOnly(IDatabaseBackupTask task);
+
         void RemoveTask(IDatabaseBackupTask task);
+
+        void SetCompression(IDatabaseBackupTask task, bool compression);
+
+        void SetEncryption(IDatabaseBackupTask task, bool encryption);
 
         ICollection<IDatabaseServerTask> GetAllServerTasks();
 
@@ -36,5 +43,7 @@ namespace CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup
         ProfiledItemsCollection<DBBackupScheduleData> GetAllSchedules();
 
         void RemoveSchedule(DBBackupScheduleData schedule);
+
+        IDatabaseLock GetDatabaseWriteLock(bool lockImmediately);
     }
 }

@@ -1,9 +1,10 @@
 namespace CymeVelCoreStructure.FunctionalSubsystems.LocalDBManagement
 {
     /// <summary>
-    /// A write lock of a local database.
+    /// A write lock of a local database, held until released.
     /// </summary>
     public interface IDatabaseLock
     {
+        void Release();
     }
 }
