@@ -21,7 +21,6 @@ namespace CrashRecovery
         private const string Extension = ".cri";
         private readonly string folder;
         private readonly object registerLock = new object();
-        private readonly object cycleLock = new object();
         private long lastId;
         private SQLServerBackupFeature feature;
         private ITransferTasksManager tasksManager;
@@ -101,7 +100,8 @@ namespace CrashRecovery
         /// </summary>
         public void RunRecoveryCycle(CrashRecoveryCycleType cycleTypes)
         {
-            lock (cycleLock)
+            // The transfer worker holds the same lock while a task runs, until its record is removed.
+            lock (this)
             {
                 foreach (Pair<ICrashRecoveryInfo, long> entry in GetInfoCollection())
                 {

@@ -1,3 +1,4 @@
+// Part of the storage server stand-in (see StorageServer.cs): what it keeps.
 using System.Collections.Generic;
 
 namespace CymeVel.StorageServerStandIn

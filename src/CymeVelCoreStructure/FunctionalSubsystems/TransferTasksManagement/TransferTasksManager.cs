@@ -79,18 +79,21 @@ namespace CymeVelCoreStructure.FunctionalSubsystems.TransferTasksManagement
         {
             foreach (KeyValuePair<ITransferTask, ICrashRecoveryInfoHandle> entry in _queue.GetConsumingEnumerable())
             {
-                try
+                lock (_crashRecoveryManager)
                 {
-                    ICrashRecoveryInfo retryInfo = entry.Key.Run(_connector, _actionsFactory);
-                    if (retryInfo != null)
+                    try
                     {
-                        _crashRecoveryManager.Register(retryInfo);
+                        ICrashRecoveryInfo retryInfo = entry.Key.Run(_connector, _actionsFactory);
+                        if (retryInfo != null)
+                        {
+                            _crashRecoveryManager.Register(retryInfo);
+                        }
+                        entry.Value.Remove();
                     }
-                    entry.Value.Remove();
-                }
-                catch (Exception ex)
-                {
-                    Logger.WriteException(ex);
+                    catch (Exception ex)
+                    {
+                        Logger.WriteException(ex);
+                    }
                 }
                 lock (_active)
                 {
