@@ -4,7 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using CymeVel.SQLServerDatabaseBackup;
+using CymeVel.SQLServerDatabaseBackup.Exceptions;
 using CymeVel.StorageServerStandIn;
+using CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup;
+using CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -52,12 +55,14 @@ namespace BackEnd.Tests
         }
 
         /// <summary>
-        /// Runs a typed command and waits for the uploads it queued.
+        /// Runs a typed command, waits for the uploads it queued and returns what it printed.
         /// </summary>
-        protected void Run(string command)
+        protected string Run(string command)
         {
-            Program.Execute(command.Split(' '), TextWriter.Null);
+            var output = new StringWriter();
+            Program.Execute(command.Split(' '), output);
             Program.WaitForUploads();
+            return output.ToString();
         }
 
         public override void Dispose()
@@ -69,10 +74,88 @@ namespace BackEnd.Tests
     }
 
     /// <summary>
-    /// The started program backs a database up.
+    /// The jobs of the started program, typed as commands.
     /// </summary>
     public class ProgramTests : StartedProgramTests
     {
+        private IDatabaseBackupConfiguration Configuration
+        {
+            get { return Program.Feature.BackupConfiguration; }
+        }
+
+        private void AddDatabases(string server, params string[] databases)
+        {
+            Directory.CreateDirectory(Path.Combine(Folder, "sql", server));
+            foreach (string database in databases)
+                File.WriteAllBytes(Path.Combine(Folder, "sql", server, database), Sales);
+        }
+
+        [Fact]
+        public void ServersAndTheirDatabasesAreListedWithALoginCheck()
+        {
+            AddDatabases("SRV1", "crm");
+            AddDatabases("SRV2");
+            File.WriteAllText(Path.Combine(Folder, "sql", "SRV1", "logins.txt"), "sa:secret");
+
+            Assert.Equal("SRV1\nSRV2\nok\n", Run("servers"));
+            Assert.Equal("crm\nsales\nok\n", Run("databases SRV1 sa secret"));
+            Assert.Throws<ServerConectionFailedException>(() => Run("databases SRV1 sa wrong"));
+        }
+
+        /// <summary>
+        /// New databases that the mask allows take the server task's settings; a database with a task keeps its own.
+        /// </summary>
+        [Fact]
+        public void AddAllTakesTheServerSettingsForNewDatabasesTheMaskAllows()
+        {
+            AddDatabases("SRV1", "stock", "staff", "crm");
+            Run("add SRV1 sales /Backups 3 2 0 0");
+            Run("server SRV1 4 3 1 0");
+            Run("add-all SRV1 s*");
+
+            Assert.Equal(new[] { "sales", "staff", "stock" }, Configuration.GetAllTasks().Select(t => t.DatabaseName).OrderBy(n => n));
+            Assert.All(new[] { "staff", "stock" }, name =>
+            {
+                IDatabaseBackupTask task = Configuration.GetTaskFromServer("SRV1", name);
+                Assert.Equal((3u, true, 4u), (task.MaxIncrementalBackupsAmount, task.Compression, Storage.State.Records.Single(r => r.Database == name).Kept));
+            });
+            IDatabaseBackupTask sales = Configuration.GetTaskFromServer("SRV1", "sales");
+            Assert.Equal((2u, false, 3u), (sales.MaxIncrementalBackupsAmount, sales.Compression, Storage.State.Records.Single(r => r.Database == "sales").Kept));
+        }
+
+        [Fact]
+        public void EditChangesTheBackupsKeptAndRemoveTakesTaskServerTaskAndRecord()
+        {
+            Run("add SRV1 sales /Backups 3 2 0 0");
+            Run("edit SRV1 sales 5");
+
+            Assert.Equal(5u, Storage.State.Records.Single().Kept);
+            Assert.NotNull(Configuration.GetTaskFromServer("SRV1", "sales"));
+
+            Run("remove SRV1 sales");
+
+            Assert.Null(Configuration.GetTaskFromServer("SRV1", "sales"));
+            Assert.Null(Configuration.GetServerTask("SRV1"));
+            Assert.Empty(Storage.State.Records);
+        }
+
+        [Fact]
+        public void BackgroundServantDeletesStrayBackupFilesOfTheTaskOnly()
+        {
+            Run("add SRV1 sales /Backups 3 2 0 0");
+            string folder = Path.Combine(Folder, "profile", "Temp", Configuration.GetTaskFromServer("SRV1", "sales").TemporaryLocalPath);
+            Directory.CreateDirectory(folder);
+            string stray = Path.Combine(folder, new BackupFileNameFilter("SRV1", "sales").CreateServerFileName(DateTime.Now, DBBackupType.FULL));
+            string other = Path.Combine(folder, new BackupFileNameFilter("SRV1", "crm").CreateServerFileName(DateTime.Now, DBBackupType.FULL));
+            File.WriteAllBytes(stray, Sales);
+            File.WriteAllBytes(other, Sales);
+
+            Program.Feature.BackgroundTask.Serve();
+
+            Assert.False(File.Exists(stray));
+            Assert.True(File.Exists(other));
+        }
+
         [Fact]
         public void StartedProgramBacksUpADatabaseToTheStorageServer()
         {
