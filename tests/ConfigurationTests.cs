@@ -56,6 +56,7 @@ namespace BackEnd.Tests
             Assert.NotEqual(credentialsId, server.CredentialsId);
             OrdinaryCredentials copied = (OrdinaryCredentials)new CredentialsStore(Path.Combine(Folder, "credentials.db")).TryFindCredentials((int)server.CredentialsId.Value);
             Assert.Equal(("sa", "secret"), (copied.User, copied.Password));
+            Assert.Equal(UnixFileMode.UserRead | UnixFileMode.UserWrite, File.GetUnixFileMode(Path.Combine(Folder, "credentials.db")));
 
             DatabaseBackupTask sales = (DatabaseBackupTask)_configuration.GetTaskFromServer("SQL1", "Sales");
             sales.MaxIncrementalBackupsAmount = 9;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using CymeVel.SQLServerDatabaseBackup;
 using Xunit;
@@ -25,6 +27,33 @@ namespace BackEnd.Tests
             ISmoWrapper loading = FakeWrapper.Create(99, true);
             newer.Register(loading);
             Assert.Same(loading, newer.Wrapper);
+        }
+
+        /// <summary>
+        /// A file of the wrappers' name that is no assembly, listed before the wrapper, leaves the wrapper registered.
+        /// </summary>
+        [Fact]
+        public void AWrapperFileThatFailsToLoadLeavesTheNextOnesRegistered()
+        {
+            Environment.SetEnvironmentVariable("CYMEVEL_SQLSERVER_ROOT", Path.GetTempPath());
+            Utils.Logger.Init(null);
+            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var broken = new List<string>();
+            try
+            {
+                while (!folder.GetFiles().TakeWhile(f => f.Name != "CymeVel.SqlServer.Wrapper.dll").Any(f => broken.Contains(f.Name)))
+                {
+                    broken.Add("CymeVel.Broken" + broken.Count + ".Wrapper.dll");
+                    File.WriteAllText(Path.Combine(folder.FullName, broken[broken.Count - 1]), "no assembly");
+                }
+                var factory = new SmoWrapperFactory();
+                factory.Initialize();
+                Assert.Equal("FolderSmoWrapper", factory.Wrapper.GetType().Name);
+            }
+            finally
+            {
+                broken.ForEach(name => File.Delete(Path.Combine(folder.FullName, name)));
+            }
         }
 
         /// <summary>

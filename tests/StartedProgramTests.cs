@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using CymeVel.SQLServerDatabaseBackup;
+using CymeVel.SQLServerDatabaseBackup.BackupConfiguration;
 using CymeVel.SQLServerDatabaseBackup.Exceptions;
 using CymeVel.StorageServerStandIn;
 using CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup;
@@ -121,6 +122,24 @@ namespace BackEnd.Tests
             });
             IDatabaseBackupTask sales = Configuration.GetTaskFromServer("SRV1", "sales");
             Assert.Equal((2u, false, 3u), (sales.MaxIncrementalBackupsAmount, sales.Compression, Storage.State.Records.Single(r => r.Database == "sales").Kept));
+        }
+
+        /// <summary>
+        /// A task on its server task's schedule sends that schedule when the storage server lacks it.
+        /// </summary>
+        [Fact]
+        public void AddSendsTheServerTaskScheduleTheStorageServerLacks()
+        {
+            AddDatabases("SRV1", "crm");
+            Run("add SRV1 sales /Backups 3 2 0 0");
+            Scalar(Path.Combine(Folder, "profile", "synchronization.db"), "INSERT INTO schedules VALUES (5, 'Nightly');");
+            var server = (ServerBackupTask)Configuration.GetServerTask("SRV1");
+            server.ScheduleId = 5;
+            Configuration.UpdateServerBackupTask(server);
+
+            Run("add SRV1 crm /Backups 3 2 0 0");
+
+            Assert.Equal("Nightly", Storage.State.Records.Single(r => r.Database == "crm").Schedule);
         }
 
         [Fact]

@@ -401,7 +401,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                         }
                         catch (ScheduleNotFoundException)
                         {
-                            var localSchedule = Scheduler.GetSchedule(scheduleId);
+                            var localSchedule = Scheduler.GetSchedule(scheduleId == 0 ? BackupConfiguration.GetServerTask(server).ScheduleId : scheduleId);
                             ((ISchedulesStore)Scheduler).Persist(localSchedule);
                             using (var session = Connector.CreateSingleActionSession())
                             {

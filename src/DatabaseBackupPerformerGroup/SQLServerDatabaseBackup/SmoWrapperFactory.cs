@@ -65,14 +65,21 @@ namespace CymeVel.SQLServerDatabaseBackup
 
 				foreach ( FileInfo assembly in repositoryassemblyList )
 				{
-					Assembly asm = Assembly.LoadFrom( assembly.FullName );
-					List<Type> types = asm.GetTypes().Where( t => typeof( ISmoWrapper ).IsAssignableFrom( t ) && t.IsClass ).ToList();
-					if ( CollectionHelpers.HasElements( types ) )
+					try
 					{
-						foreach ( Type type in types )
+						Assembly asm = Assembly.LoadFrom( assembly.FullName );
+						List<Type> types = asm.GetTypes().Where( t => typeof( ISmoWrapper ).IsAssignableFrom( t ) && t.IsClass && !t.IsAbstract ).ToList();
+						if ( CollectionHelpers.HasElements( types ) )
 						{
-							Register( (ISmoWrapper)Activator.CreateInstance( type ) );
+							foreach ( Type type in types )
+							{
+								Register( (ISmoWrapper)Activator.CreateInstance( type ) );
+							}
 						}
+					}
+					catch ( Exception exception )
+					{
+						Logger.WriteException( exception );
 					}
 				}
 			}

@@ -1,23 +1,28 @@
 using System;
 using System.Data.SQLite;
+using System.IO;
 using DatabaseCommonTools;
 
 namespace CymeVelCoreStructure.FunctionalSubsystems.CredentialsStore
 {
     /// <summary>
-    /// Credentials kept, as plain text, in a table of an SQLite database of the profile.
+    /// Credentials kept, as plain text, in a table of an SQLite database of the profile that only its owner may read.
     /// </summary>
     public class CredentialsStore : ICredentialsStore
     {
         private readonly SQLiteConnectionProvider _connectionProvider;
 
         /// <summary>
-        /// Opens the store in the database at the path, creating its table if missing.
+        /// Opens the store in the database at the path, creating its table if missing, and lets only its owner read and write the file.
         /// </summary>
         public CredentialsStore(string path)
         {
             _connectionProvider = new SQLiteConnectionProvider(path);
             Run("CREATE TABLE IF NOT EXISTS credentials (id INTEGER PRIMARY KEY AUTOINCREMENT, login TEXT, password TEXT);", c => c.ExecuteNonQuery());
+            if (!OperatingSystem.IsWindows())
+            {
+                File.SetUnixFileMode(path, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+            }
         }
 
         public IStoredCredentials TryFindCredentials(int id)

@@ -54,7 +54,7 @@ namespace CymeVel.SQLServerDatabaseBackup.UI
             List<String> serverNames = new List<string>();
             try
             {
-                RegistryKey keyLocal = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Microsoft SQL Server\\");
+                RegistryKey keyLocal = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Microsoft SQL Server\\");
                 String[] instanceNames = (String[])keyLocal.GetValue("InstalledInstances");
                 if ((instanceNames == null) || (instanceNames.Length == 0))
                 {
@@ -113,9 +113,9 @@ namespace CymeVel.SQLServerDatabaseBackup.UI
             List<String> serverNames = new List<string>();
             try
             {
-                String machineName = Environment.MachineName;
+                String productLabel = "SQL Server (";
                 ManagementScope scope = new ManagementScope();
-                ObjectQuery query = new ObjectQuery("Select * from Win32_Service Where Description Like 'SQL Server (%'");
+                ObjectQuery query = new ObjectQuery("Select * from Win32_Service Where DisplayName Like 'SQL Server (%'");
 
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 {
@@ -127,9 +127,9 @@ namespace CymeVel.SQLServerDatabaseBackup.UI
                             if (running)
                             {
                                 string fullname = management["DisplayName"] as string;
-                                if (fullname.StartsWith(machineName))
+                                if (fullname != null && fullname.StartsWith(productLabel))
                                 {
-                                    string instancename = fullname.Substring(machineName.Length, fullname.Length - machineName.Length);
+                                    string instancename = fullname.Substring(productLabel.Length, fullname.Length - productLabel.Length).TrimEnd(')');
                                     serverNames.Add(instancename);
                                 }
                             }
