@@ -127,9 +127,9 @@ namespace CymeVel.SQLServerDatabaseBackup.UI
                             if (running)
                             {
                                 string fullname = management["DisplayName"] as string;
-                                if (fullname != null && fullname.StartsWith(productLabel))
+                                if (fullname.StartsWith(productLabel))
                                 {
-                                    string instancename = fullname.Substring(productLabel.Length, fullname.Length - productLabel.Length).TrimEnd(')');
+                                    string instancename = fullname.Substring(productLabel.Length).TrimEnd(')');
                                     serverNames.Add(instancename);
                                 }
                             }
