@@ -1,5 +1,5 @@
 -- A legacy configuration database at version 1: the layout that the upgrade scripts of Resources.resx start from
--- (version 2: CancelSQLServerBackupMessageLocalized, version 3: ThirdMessageLocalized), with tasks, two schedules
+-- (version 2: Version2UpgradeScript, version 3: Version3UpgradeScript), with tasks, two schedules
 -- and segments named by Windows paths.
 CREATE TABLE databasebackup (id INTEGER PRIMARY KEY AUTOINCREMENT, scheduleid INTEGER, server TEXT, userloginauthorization BOOLEAN,
     login TEXT, password TEXT, databasename TEXT, targetpathonCymevel TEXT, temporarylocalpath TEXT, forcefullbackup BOOLEAN,

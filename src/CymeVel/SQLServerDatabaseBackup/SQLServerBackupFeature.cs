@@ -461,7 +461,7 @@ namespace CymeVel.SQLServerDatabaseBackup
             {
                 if (gate == null)
                 {
-                    Utils.Logger.WriteText(LoggedUserContext, string.Format(Resources.Itr.DmlX, parameters.ServerName, databaseName));
+                    Utils.Logger.WriteText(LoggedUserContext, string.Format(Resources.Messages.DatabaseOperationInProgress, parameters.ServerName, databaseName));
                     return;
                 }
                 newTask = EnsureTask(newTask);

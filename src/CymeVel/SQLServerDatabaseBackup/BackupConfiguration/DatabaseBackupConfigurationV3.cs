@@ -48,9 +48,9 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
                 // Therefore we can freely change this.
                 var creator = new SQLiteScriptDatabaseCreator(connectionProvider, creationHandle);
                 creator.MostCurrentDatabaseVersion = 3;
-                creator.AddRawUpgradingModule(2, ResourceMessages.GetSecondMessage());
+                creator.AddRawUpgradingModule(2, ResourceMessages.GetVersion2UpgradeScript());
                 creator.AddRawUpgradingModule(3, new PathNormalizationUpgradeModule());
-                creator.AddRawUpgradingModule(3, ResourceMessages.GetThirdMessage());
+                creator.AddRawUpgradingModule(3, ResourceMessages.GetVersion3UpgradeScript());
                 // Perform database upgrade if it is required.
                 creator.PrepareDatabase();
                 SetDatabaseBackupConfiguration(new DatabaseBackupDBHelper(connectionProvider));

@@ -47,21 +47,24 @@ internal sealed class ResourceMessages
     ///   Ищет локализованную строку, похожую на Ошибка при создании резервной копии базы данных &apos;{0}&apos;.
     /// Подробнее: {1}.
     /// </summary>
-    internal static string GetFirstMessage()
+    internal static string GetBackupCreationErrorMessage()
     {
         return GetResourceManager().GetString("BackupCreationErrorLocalized", resourceCulture);
     }
 
     /// <summary>
-    ///   Ищет локализованную строку, похожую на Отмена выполнения резервного копирования SQL сервера.
+    ///   The script that upgrades the legacy configuration database to version 2.
     /// </summary>
-    internal static string GetSecondMessage()
+    internal static string GetVersion2UpgradeScript()
     {
-        return GetResourceManager().GetString("CancelSQLServerBackupMessageLocalized", resourceCulture);
+        return GetResourceManager().GetString("Version2UpgradeScript", resourceCulture);
     }
 
-    internal static string GetThirdMessage()
+    /// <summary>
+    ///   The script that upgrades the legacy configuration database to version 3.
+    /// </summary>
+    internal static string GetVersion3UpgradeScript()
     {
-        return GetResourceManager().GetString("ThirdMessageLocalized", resourceCulture);
+        return GetResourceManager().GetString("Version3UpgradeScript", resourceCulture);
     }
 }
