@@ -278,38 +278,38 @@ namespace WelvoDor.DBHelpers
         }
 
         /// <summary>
-        /// Prepare insert command for root node
+        /// Prepare the command that sets the compression flag of a task
         /// </summary>
-        internal static void PrepareInsertRootNodeCommand(SQLiteCommand command)
+        internal static void PrepareUpdateCompressionCommand(SQLiteCommand command)
         {
             const string statmentText = @"
                UPDATE 
                    databasebackup
                SET
-                   compression = @userloginauthorization
+                   compression = @compression
                WHERE
-                   databasename = @password
-                   AND server = @scheduleid
+                   databasename = @databasename
+                   AND server = @server
                ;";
 
             command.CommandText = statmentText;
 
-            command.Parameters.Add(@"@userloginauthorization", DbType.Boolean);
-            command.Parameters.Add(@"@login", DbType.String);
-            command.Parameters.Add(@"@password", DbType.String);
-            command.Parameters.Add(@"@scheduleid", DbType.String);
+            command.Parameters.Add(@"@compression", DbType.Boolean);
+            command.Parameters.Add(@"@targetremotepath", DbType.String);
+            command.Parameters.Add(@"@databasename", DbType.String);
+            command.Parameters.Add(@"@server", DbType.String);
         }
 
         /// <summary>
-        /// Perform insert command for root node
+        /// Perform the command that sets the compression flag of a task
         /// </summary>
-        internal static int PerformInsertRootNodeCommand(SQLiteCommand command, CymeVelVisualRemotePath sqlBackupFolderPath, string login,
-            string password, bool userLoginEnabled)
+        internal static int PerformUpdateCompressionCommand(SQLiteCommand command, CymeVelVisualRemotePath targetRemotePath, string databaseName,
+            string server, bool compression)
         {
-            command.Parameters[@"@userloginauthorization"].Value = ConversionHelper.BoolToLong(userLoginEnabled);
-            command.Parameters[@"@login"].Value = sqlBackupFolderPath.FullPath;
-            command.Parameters[@"@password"].Value = login;
-            command.Parameters[@"@scheduleid"].Value = password;
+            command.Parameters[@"@compression"].Value = ConversionHelper.BoolToLong(compression);
+            command.Parameters[@"@targetremotepath"].Value = targetRemotePath.FullPath;
+            command.Parameters[@"@databasename"].Value = databaseName;
+            command.Parameters[@"@server"].Value = server;
 
             return command.ExecuteNonQuery();
         }
@@ -560,19 +560,19 @@ namespace WelvoDor.DBHelpers
         /// </summary>
         public static void PrepareUpdateRootNodesScheduleIDCommand(SQLiteCommand command)
         {
-            command.CommandText = @"UPDATE " + TableName + @" SET scheduleid = @ScheduleID WHERE scheduleid = @OldDatabaseId;";
+            command.CommandText = @"UPDATE " + TableName + @" SET scheduleid = @ScheduleID WHERE scheduleid = @OldScheduleId;";
 
             command.Parameters.Add(@"@ScheduleID", DbType.Int64);
-            command.Parameters.Add(@"@OldDatabaseId", DbType.Int64);
+            command.Parameters.Add(@"@OldScheduleId", DbType.Int64);
         }
 
         /// <summary>
         /// Perform update command for update root node schedule ID
         /// </summary>
-        public static void PerformUpdateRootNodesScheduleIDCommand(SQLiteCommand command, long databaseIDOld, long databaseID)
+        public static void PerformUpdateRootNodesScheduleIDCommand(SQLiteCommand command, long scheduleIDOld, long scheduleID)
         {
-            command.Parameters[@"@ScheduleID"].Value = databaseID;
-            command.Parameters[@"@OldDatabaseId"].Value = databaseIDOld;
+            command.Parameters[@"@ScheduleID"].Value = scheduleID;
+            command.Parameters[@"@OldScheduleId"].Value = scheduleIDOld;
 
             command.ExecuteNonQuery();
         }
@@ -580,38 +580,38 @@ namespace WelvoDor.DBHelpers
         #endregion
 
         /// <summary>
-        /// Prepare update command for root node
+        /// Prepare the command that sets the encryption flag of a task
         /// </summary>
-        internal static void PrepareUpdateRootNodeCommand(SQLiteCommand command)
+        internal static void PrepareUpdateEncryptionCommand(SQLiteCommand command)
         {
             const string statmentText = @"
                 UPDATE
                     databasebackup
                 SET
-                    encryption = @userloginauthorization
+                    encryption = @encryption
                 WHERE
-                    databasename = @password
-                    AND server = @scheduleid
+                    databasename = @databasename
+                    AND server = @server
                 ;";
 
             command.CommandText = statmentText;
 
-            command.Parameters.Add(@"@userloginauthorization", DbType.Boolean);
-            command.Parameters.Add(@"@login", DbType.String);
-            command.Parameters.Add(@"@password", DbType.String);
-            command.Parameters.Add(@"@scheduleid", DbType.String);
+            command.Parameters.Add(@"@encryption", DbType.Boolean);
+            command.Parameters.Add(@"@targetremotepath", DbType.String);
+            command.Parameters.Add(@"@databasename", DbType.String);
+            command.Parameters.Add(@"@server", DbType.String);
         }
 
         /// <summary>
-        /// Perform update command for root node
+        /// Perform the command that sets the encryption flag of a task
         /// </summary>
-        internal static int PerformUpdateRootNodeCommand(SQLiteCommand command, CymeVelVisualRemotePath sqlBackupFolderPath, string login,
-            string password, bool userLoginEnabled)
+        internal static int PerformUpdateEncryptionCommand(SQLiteCommand command, CymeVelVisualRemotePath targetRemotePath, string databaseName,
+            string server, bool encryption)
         {
-            command.Parameters[@"@userloginauthorization"].Value = ConversionHelper.BoolToLong(userLoginEnabled);
-            command.Parameters[@"@login"].Value = sqlBackupFolderPath.FullPath;
-            command.Parameters[@"@password"].Value = login;
-            command.Parameters[@"@scheduleid"].Value = password;
+            command.Parameters[@"@encryption"].Value = ConversionHelper.BoolToLong(encryption);
+            command.Parameters[@"@targetremotepath"].Value = targetRemotePath.FullPath;
+            command.Parameters[@"@databasename"].Value = databaseName;
+            command.Parameters[@"@server"].Value = server;
 
             return command.ExecuteNonQuery();
         }

@@ -141,7 +141,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
         public void UpdateLastBackupInfoOnly(IDatabaseBackupTask task)
         {
             backupDatabase.PerformDBWriteOperation((IDatabaseLock)null,
-                                                   delegate { GetDBContext.DeleteDatabaseBackupTask(new DatabaseBackupTask(task)); });
+                                                   delegate { GetDBContext.UpdateDatabaseBackupTaskStatus(new DatabaseBackupTask(task)); });
         }
 
         public ProfiledItemsCollection<DBBackupScheduleData> GetAllSchedules()
@@ -161,17 +161,17 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
 
         public void SetCompression(IDatabaseBackupTask task, bool compression)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.InsertDatabaseBackupTaskRecord(task, compression); });
+            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.SetDatabaseBackupTaskCompression(task, compression); });
         }
 
         public void SetEncryption(IDatabaseBackupTask task, bool encryption)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.UpdateDatabaseBackupTaskRecord(task, encryption); });
+            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.SetDatabaseBackupTaskEncryption(task, encryption); });
         }
 
         public void UpdateServerBackupTask(IDatabaseServerTask task)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.DeleteServerBackupTask(task as ServerBackupTask); });
+            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.UpdateServerBackupTask(task as ServerBackupTask); });
         }
 
         public IDatabaseServerTask GetServerTask(string serverName)

@@ -188,9 +188,9 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
     /// <summary>
     /// Performs action outside transaction
     /// </summary>
-    /// <param name="task">Task to remove</param>
+    /// <param name="task">Task whose last backup info is saved</param>
     /// <returns>Returns what returns an action <see cref="WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateStatusCommand"/>(represents number of updated rows)</returns>
-    internal int DeleteDatabaseBackupTask(DatabaseBackupTask task)
+    internal int UpdateDatabaseBackupTaskStatus(DatabaseBackupTask task)
     {
         return PerformSimpleDatabaseAction((con) =>
         {
@@ -241,14 +241,14 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
     }
 
 
-    internal void UpdateScheduleProfile(long profileId, long taskId)
+    internal void UpdateScheduleProfile(long oldScheduleId, long newScheduleId)
     {
         SimpleDatabaseAction action = (con) =>
             {
                 using (SQLiteCommand cmd = con.CreateCommand())
                 {
                     WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareUpdateScheduleIDForScheduleCommand(cmd);
-                    WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateScheduleIDCommand(cmd, profileId, taskId);
+                    WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateScheduleIDCommand(cmd, oldScheduleId, newScheduleId);
                 }
             };
 
@@ -268,14 +268,14 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
 
     }
 
-    internal void InsertDatabaseBackupTaskRecord(CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.IDatabaseBackupTask task, bool p)
+    internal void SetDatabaseBackupTaskCompression(CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.IDatabaseBackupTask task, bool compression)
     {
         SimpleDatabaseAction action = (con) =>
             {
                 using (SQLiteCommand cmd = con.CreateCommand())
                 {
-                    WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareInsertRootNodeCommand(cmd);
-                    WelvoDor.DBHelpers.DatabaseBackupDBH.PerformInsertRootNodeCommand(cmd, task.TargetRemotePath, task.DatabaseName, task.Server, p);
+                    WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareUpdateCompressionCommand(cmd);
+                    WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateCompressionCommand(cmd, task.TargetRemotePath, task.DatabaseName, task.Server, compression);
                 }
             };
 
@@ -296,14 +296,14 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
         return tasks[0];
     }
 
-    internal void UpdateDatabaseBackupTaskRecord(CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.IDatabaseBackupTask task, bool compress)
+    internal void SetDatabaseBackupTaskEncryption(CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.IDatabaseBackupTask task, bool encryption)
     {
         SimpleDatabaseAction action = (con) =>
             {
                 using (SQLiteCommand cmd = con.CreateCommand())
                 {
-                    WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareUpdateRootNodeCommand(cmd);
-                    WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateRootNodeCommand(cmd, task.TargetRemotePath, task.DatabaseName, task.Server, compress);
+                    WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareUpdateEncryptionCommand(cmd);
+                    WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateEncryptionCommand(cmd, task.TargetRemotePath, task.DatabaseName, task.Server, encryption);
                 }
             };
 
@@ -333,7 +333,7 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
 
     }
 
-    internal void DeleteServerBackupTask(ServerBackupTask task)
+    internal void UpdateServerBackupTask(ServerBackupTask task)
     {
         SimpleDatabaseAction action = (con) =>
         {
