@@ -13,43 +13,43 @@ using Utils;
 
 internal sealed class DatabaseBackupActionFactory : IDBBackupRemoteActionsFactory
 {
-    public DatabaseBackupActionFactory(ILoggedUserContext loggedUser, IStreamDecoratorProviderFactory streamDecoratorProviderFactory, AbstractPackageCompressionFeature PackageCompressionFeature)
+    public DatabaseBackupActionFactory(ILoggedUserContext loggedUser, IStreamDecoratorProviderFactory streamDecoratorProviderFactory, AbstractPackageCompressionFeature packageCompressionFeature)
     {
         this.streamDecoratorProviderFactory = streamDecoratorProviderFactory;
-        packageCompressionFeature = PackageCompressionFeature;
+        this.packageCompressionFeature = packageCompressionFeature;
         this.loggedUser = loggedUser;
     }
     
-    public IAddRemoteAction CreateAddDatabaseBackupAction(long dbId, string databaseName, long backupSize, 
-        DateTime backupCreationTime, byte backupType, string recoveryModel, FileStream backupFileStream,
-        RemoteFileDescription description, long partSize, string sessionGuid, DBBackupType backupStrategyType)
+    public IAddRemoteAction CreateAddDatabaseBackupAction(long parentId, string fileName, long fileSize, 
+        DateTime localModificationDate, byte attributes, string contentType, FileStream localFileStream,
+        RemoteFileDescription remoteFileDescription, long backupInfoIdOnServer, string backupComment, DBBackupType type)
     {
-        description.CompressPackages = packageCompressionFeature.EnsureAvaliability(true);
+        remoteFileDescription.CompressPackages = packageCompressionFeature.EnsureAvaliability(true);
 
-        return new AddDatabaseBackupFileAction(loggedUser, dbId, databaseName,
-            backupCreationTime, backupType, recoveryModel, backupFileStream, description,
-            streamDecoratorProviderFactory.GetProvider(description.Encryption), partSize, sessionGuid,
-            backupStrategyType);
+        return new AddDatabaseBackupFileAction(loggedUser, parentId, fileName,
+            localModificationDate, attributes, contentType, localFileStream, remoteFileDescription,
+            streamDecoratorProviderFactory.GetProvider(remoteFileDescription.Encryption), backupInfoIdOnServer, backupComment,
+            type);
     }
 
-    public ISetUpDatabaseBackupRemoteAction CreateSetUpDatabaseBackup(string serverName, string login, string password, uint sheduleId, string targetPath)
+    public ISetUpDatabaseBackupRemoteAction CreateSetUpDatabaseBackup(string userSid, string serverName, string databaseName, uint maxBackupsAmount, string scheduleName)
     {
-        return new SetUpDatabaseBackupAction(loggedUser, serverName, login, password, sheduleId, targetPath);
+        return new SetUpDatabaseBackupAction(loggedUser, userSid, serverName, databaseName, maxBackupsAmount, scheduleName);
     }
 
-    public IRemoveDatabaseBackupRemoteAction CreateRemoveDatabaseBackup(ulong serverTaskId)
+    public IRemoveDatabaseBackupRemoteAction CreateRemoveDatabaseBackup(ulong backupId)
     {
-        return new RemoveDatabaseBackupAction(loggedUser, serverTaskId);
+        return new RemoveDatabaseBackupAction(loggedUser, backupId);
     }
 
-    public IUpdateDatabaseBackupRemoteAction CreateUpdateDatabaseBackup(ulong serverTaskId, uint backupFlags)
+    public IUpdateDatabaseBackupRemoteAction CreateUpdateDatabaseBackup(ulong backupId, uint maxBackupLimit)
     {
-        return new UpdateDatabaseBackupAction(loggedUser, serverTaskId, backupFlags);
+        return new UpdateDatabaseBackupAction(loggedUser, backupId, maxBackupLimit);
     }
 
-    public IRemoteAction CreateUpdateDbBackupScheduleAction(ulong serverTaskId, string schedule)
+    public IRemoteAction CreateUpdateDbBackupScheduleAction(ulong backupId, string scheduleName)
     {
-        return new UpdateDbBackupScheduleAction(loggedUser, (long)serverTaskId, schedule);
+        return new UpdateDbBackupScheduleAction(loggedUser, (long)backupId, scheduleName);
     }
 
     readonly AbstractPackageCompressionFeature packageCompressionFeature;

@@ -90,7 +90,7 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
     /// Creates an instance of a remote action to upload a new file.
     /// </summary>
     /// <param name="fileSystemParentId">Id of a parent file system element.</param>
-    /// <param name="fsInfoof">FS-information object from which an action was invoked.</param>
+    /// <param name="fsInfo">FS-information object from which an action was invoked.</param>
     /// <param name="selectedDLRa">
     /// If <see langword="true"/> then an action is invoked from an upload transfer task
     /// in which task <see cref="TransferAction"/> is equals to <see cref="TransferAction.ToSelectedRA"/>;
@@ -98,7 +98,7 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
     /// </param>
     /// <returns>An instance of a remote action to upload a new database backup file.</returns>
     protected override IUploadRemoteAction CreateAddNewElementUploadAction(long fileSystemParentId,
-        IFSInfo fsInfoof, bool selectedDLRa)
+        IFSInfo fsInfo, bool selectedDLRa)
     {
         if (selectedDLRa)
         {
@@ -117,14 +117,14 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
     /// Creates an instance of a remote action to overwrite a file being uploaded.
     /// </summary>
     /// <param name="existed">File system element being overwritten.</param>
-    /// <param name="fsInfoof">FS-information object from which an action was invoked.</param>
+    /// <param name="fsInfo">FS-information object from which an action was invoked.</param>
     /// <param name="selectedDLRa">
     /// If <see langword="true"/> then an action is invoked from an upload transfer task
     /// in which task <see cref="TransferAction"/> is equals to <see cref="TransferAction.ToSelectedRA"/>;
     /// otherwise - <see langword="false"/>.
     /// </param>
     /// <returns>An instance of a remote action to overwrite a file being uploaded.</returns>
-    protected override IUploadRemoteAction CreateOverwriteUploadAction(IFileSystemElement existed, IFSInfo fsInfoof,
+    protected override IUploadRemoteAction CreateOverwriteUploadAction(IFileSystemElement existed, IFSInfo fsInfo,
         bool selectedDLRa)
     {
         var localDatabaseBackupFileInfo = new FileInfo(LocalPath.FullPath);
@@ -139,7 +139,7 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
     public override ICrashRecoveryInfo CreateNewRecoveryInfo()
     {
         ICrashRecoveryInfo newRecoveryInfo = new DatabaseBackupUploadTransferTaskRecoveryInfo(this,
-            everyDayDatabaseBackup: null,
+            backupOptions: null,
             sqlServerBackupFeature: this._sqlServerBackupFeature,
             transferGroupId: TransferGroup.TransferGroupId);
 

@@ -87,20 +87,20 @@ namespace CymeVel.SQLServerDatabaseBackup.CrashRecovery.Infos
         /// <param name="backupOptions">
         ///         Specifies the backup options.
         /// </param>
-        /// <param name="backupFeature">
+        /// <param name="sqlServerBackupFeature">
         ///         Specifies the backup feature.
         /// </param>
-        /// <param name="transferGroup">
+        /// <param name="transferGroupId">
         ///         Specifies the transfer group.
         /// </param>
-        public DatabaseBackupUploadTransferTaskRecoveryInfo(IDatabaseBackupUploadTransferTask transferTask, DBBackupOptions everyDayDatabaseBackup, SQLServerBackupFeature sqlServerBackupFeature, Guid transferGroupId) :
+        public DatabaseBackupUploadTransferTaskRecoveryInfo(IDatabaseBackupUploadTransferTask transferTask, DBBackupOptions backupOptions, SQLServerBackupFeature sqlServerBackupFeature, Guid transferGroupId) :
             base(transferTask)
         {
             _backupInfoIDOnServer = transferTask.BackupInfoIDOnServer;
             _backupComment = transferTask.BackupComment;
             _backupType = transferTask.BackupType;
             _backupFeature = sqlServerBackupFeature;
-            _dbBackupOptions = everyDayDatabaseBackup;
+            _dbBackupOptions = backupOptions;
             _transferGroup = transferGroupId;
         }
 

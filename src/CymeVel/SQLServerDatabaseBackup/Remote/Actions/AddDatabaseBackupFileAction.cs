@@ -25,13 +25,13 @@ internal sealed class AddDatabaseBackupFileAction : AddFileRemoteAction
 	/// <param name="pFileStream">Поток для доступа к файлу.</param>
 	/// <param name="pRemoteFileDescription">Описание папки на удаленном устройстве.</param>
 	/// <param name="streamDecoratorProvider">Поставщик декораторов Stream, со всеми необходимыми данными для создания декоратора.</param>
-	/// <param name="fileSize">Размер передаваемых данных.</param>
-	/// <param name="pODatabaseName">Оригинальное имя резервируемой базы данных.</param>
+	/// <param name="backupInfoIdOnServer">Идентификатор бэкапа базы данных на сервере.</param>
+	/// <param name="backupComment">Комментарий к бэкапу.</param>
 	/// <param name="pTypeDatabaseBackup">Тип бэкапа базы данных.</param>
-	public AddDatabaseBackupFileAction (ILoggedUserContext pLoggedUserContext, long parentId, string fileName, DateTime localModificationDate, byte attributes, string contentType, FileStream pFileStream, RemoteFileDescription pRemoteFileDescription, StreamDecoratorProvider streamDecoratorProvider, long fileSize, string pODatabaseName, DBBackupType pTypeDatabaseBackup):
+	public AddDatabaseBackupFileAction (ILoggedUserContext pLoggedUserContext, long parentId, string fileName, DateTime localModificationDate, byte attributes, string contentType, FileStream pFileStream, RemoteFileDescription pRemoteFileDescription, StreamDecoratorProvider streamDecoratorProvider, long backupInfoIdOnServer, string backupComment, DBBackupType pTypeDatabaseBackup):
 		base(pLoggedUserContext, parentId, fileName, localModificationDate, attributes, false, contentType, pFileStream, pRemoteFileDescription, streamDecoratorProvider)
 	{
-		if (pODatabaseName == null) 
+		if (backupComment == null) 
 			throw new ArgumentNullException("Имя базы данных не может быть пустым");
 
 		//Установим тип бекапа базы данных.
@@ -47,26 +47,26 @@ internal sealed class AddDatabaseBackupFileAction : AddFileRemoteAction
 				throw new ArgumentException("Попытка создания резервной копии неопределенного типа.");
 		}
 
-		//Установим размер файла, который будет передаваться.
-		FileSizeEx = fileSize;
+		//Установим идентификатор бэкапа на сервере.
+		BackupInfoIdOnServer = backupInfoIdOnServer;
 
-		//Установим оригинальное имя базы данных.
-		ODatabaseName = pODatabaseName;
+		//Установим комментарий к бэкапу.
+		BackupComment = backupComment;
 	}
 
 	/// <summary>
-	/// Возвращает длину бэкапа.
+	/// Возвращает идентификатор бэкапа базы данных на сервере.
 	/// </summary>
-	private long FileSizeEx
+	private long BackupInfoIdOnServer
 	{
 		get;
 		set;
 	}
 
 	/// <summary>
-	/// Возвращает оригинальное имя резервируемой базы данных.
+	/// Возвращает комментарий к бэкапу.
 	/// </summary>
-	private String ODatabaseName
+	private String BackupComment
 	{
 		get;
 		set;
@@ -87,6 +87,6 @@ internal sealed class AddDatabaseBackupFileAction : AddFileRemoteAction
 	/// <returns>Пакет данных для инициализации процесса резервного копирования (только для резервных копий).</returns>
 	protected sealed override UploadRequestPackage GenerateInitPackage()
 	{
-		return new AddDatabaseBackupFilePackage(ParentId, FileName, FileSize, _localModificationDate, _attributes, _contentType, (byte)(int)RemoteFileDescription.Encryption, FileSizeEx, TypeDatabaseBackup, ODatabaseName);
+		return new AddDatabaseBackupFilePackage(ParentId, FileName, FileSize, _localModificationDate, _attributes, _contentType, (byte)(int)RemoteFileDescription.Encryption, BackupInfoIdOnServer, TypeDatabaseBackup, BackupComment);
 	}
 }

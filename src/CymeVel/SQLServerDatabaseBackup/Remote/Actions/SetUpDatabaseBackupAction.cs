@@ -11,17 +11,17 @@ using RSyncLib.DataPackages;
 /// </summary>
 internal sealed class SetUpDatabaseBackupAction : RSyncRemoteAction, ISetUpDatabaseBackupRemoteAction
 {
-	private String backupDirectory;
+	private String userSid;
 
-	private String backupName;
+	private String scheduleName;
 
-	public SetUpDatabaseBackupAction(Utils.ILoggedUserContext loggedUser, String backupDirectory, String serverName, String databaseName, UInt32 maxBackupsAmountOnServer, String backupName) : base(loggedUser)
+	public SetUpDatabaseBackupAction(Utils.ILoggedUserContext loggedUser, String userSid, String serverName, String databaseName, UInt32 maxBackupsAmountOnServer, String scheduleName) : base(loggedUser)
 	{
-		this.backupDirectory = backupDirectory;
+		this.userSid = userSid;
 		ServerName = serverName;
 		DatabaseName = databaseName;
 		MaxBackupsAmountOnServer = maxBackupsAmountOnServer;
-		this.backupName = backupName;
+		this.scheduleName = scheduleName;
 	}
 
 	/// <summary>
@@ -43,11 +43,11 @@ internal sealed class SetUpDatabaseBackupAction : RSyncRemoteAction, ISetUpDatab
 	}
 
 	/// <summary>
-	/// Возвращает каталог бэкапа.
+	/// Возвращает SID пользователя, для которого настраивается бэкап.
 	/// </summary>
-	public String GetBackupDirectory()
+	public String GetUserSid()
 	{
-		return backupDirectory;
+		return userSid;
 	}
 
 	/// <summary>
@@ -60,11 +60,11 @@ internal sealed class SetUpDatabaseBackupAction : RSyncRemoteAction, ISetUpDatab
 	}
 
 	/// <summary>
-	/// Возвращает имя бэкапа.
+	/// Возвращает имя расписания бэкапа.
 	/// </summary>
-	public String GetBackupName()
+	public String GetScheduleName()
 	{
-		return backupName;
+		return scheduleName;
 	}
 
 	/// <summary>
@@ -86,7 +86,7 @@ internal sealed class SetUpDatabaseBackupAction : RSyncRemoteAction, ISetUpDatab
 	protected override void ProceedRequestInternal(PackageOrientedStream pOS)
 	{
 		// Формируем пакет с запросом и отправляем его.
-		pOS.SendPackage(new SetUpNewDatabaseBackupPackageV2(GetBackupDirectory(), ServerName, DatabaseName, MaxBackupsAmountOnServer, GetBackupName()));
+		pOS.SendPackage(new SetUpNewDatabaseBackupPackageV2(GetUserSid(), ServerName, DatabaseName, MaxBackupsAmountOnServer, GetScheduleName()));
 
 		// Читаем в ответ уникальный идентфикатор бекапа базы.
         NumberValuePackage databaseBackupIdPackage = new NumberValuePackage(pOS.ReadPackage());
