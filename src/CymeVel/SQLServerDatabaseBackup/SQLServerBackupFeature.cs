@@ -62,10 +62,10 @@ namespace CymeVel.SQLServerDatabaseBackup
         public readonly TimeSpan IntervalBetweenBackupChecks = TimeSpan.FromMinutes(90);
         public SQLServerBackupFeature(bool enabled)
         {
-            EnabledProperty(enabled);
-            BackupConfigurationProperty(null);
-            BackgroundTaskProperty(null);
-            TasksFactoryProperty(null);
+            SetEnabled(enabled);
+            SetBackupConfiguration(null);
+            SetBackgroundTask(null);
+            SetTasksFactory(null);
         }
         public DatabaseBackupChronServant BackgroundTask
         {
@@ -74,7 +74,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return backgroundTask;
             }
         }
-        private void BackgroundTaskProperty(DatabaseBackupChronServant value)
+        private void SetBackgroundTask(DatabaseBackupChronServant value)
         {
             backgroundTask = value;
         }
@@ -85,7 +85,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return backupConfiguration;
             }
         }
-        private void BackupConfigurationProperty(IDatabaseBackupConfiguration value)
+        private void SetBackupConfiguration(IDatabaseBackupConfiguration value)
         {
             backupConfiguration = value;
         }
@@ -96,7 +96,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return oldBackupConfiguration;
             }
         }
-        private void OldBackupConfigurationProperty(IDatabaseBackupConfiguration value)
+        private void SetOldBackupConfiguration(IDatabaseBackupConfiguration value)
         {
             oldBackupConfiguration = value;
         }
@@ -107,7 +107,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return sqlServerInfo;
             }
         }
-        private void SQLServerInfoProperty(ISQLServerInfo value)
+        private void SetSQLServerInfo(ISQLServerInfo value)
         {
             sqlServerInfo = value;
         }
@@ -118,7 +118,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return tasksFactory;
             }
         }
-        private void TasksFactoryProperty(IDatabaseBackupTransferTasksFactory value)
+        private void SetTasksFactory(IDatabaseBackupTransferTasksFactory value)
         {
             tasksFactory = value;
         }
@@ -129,7 +129,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return userQueriesFacade;
             }
         }
-        private void userQueriesFacadeProperty(IUserQueriesFacade value)
+        private void SetUserQueriesFacade(IUserQueriesFacade value)
         {
             userQueriesFacade = value;
         }
@@ -140,7 +140,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return actionsFactory;
             }
         }
-        private void actionsFactoryProperty(IActionsAbstractFactory value)
+        private void SetActionsFactory(IActionsAbstractFactory value)
         {
             actionsFactory = value;
         }
@@ -151,7 +151,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return profileConfiguration;
             }
         }
-        private void ProfileConfigurationProperty(ProfileConfiguration value)
+        private void SetProfileConfiguration(ProfileConfiguration value)
         {
             profileConfiguration = value;
         }
@@ -162,7 +162,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return enabled;
             }
         }
-        private void EnabledProperty(bool value)
+        private void SetEnabled(bool value)
         {
             enabled = value;
         }
@@ -173,7 +173,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return loggedUserContext;
             }
         }
-        private void LoggedUserContextProperty(ILoggedUserContext value)
+        private void SetLoggedUserContext(ILoggedUserContext value)
         {
             loggedUserContext = value;
         }
@@ -184,7 +184,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return dbBackupRemoteActionsFactory;
             }
         }
-        private void DbBackupRemoteActionsFactoryField(IDBBackupRemoteActionsFactory value)
+        private void SetDbBackupRemoteActionsFactory(IDBBackupRemoteActionsFactory value)
         {
             dbBackupRemoteActionsFactory = value;
         }
@@ -195,7 +195,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return connector;
             }
         }
-        private void ConnectorField(IRSyncConnector value)
+        private void SetConnector(IRSyncConnector value)
         {
             connector = value;
         }
@@ -206,7 +206,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return smoWrapperFactory;
             }
         }
-        private void SmoWrapperFactoryField(SmoWrapperFactory value)
+        private void SetSmoWrapperFactory(SmoWrapperFactory value)
         {
             smoWrapperFactory = value;
         }
@@ -228,7 +228,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return crashRecoveryManager;
             }
         }
-        private void CrashRecoveryManagerField(ICrashRecoveryManager value)
+        private void SetCrashRecoveryManager(ICrashRecoveryManager value)
         {
             crashRecoveryManager = value;
         }
@@ -239,7 +239,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return synchronizationDatabase;
             }
         }
-        private void SynchronizationDatabaseField(ISynchronizationDatabase value)
+        private void SetSynchronizationDatabase(ISynchronizationDatabase value)
         {
             synchronizationDatabase = value;
         }
@@ -250,7 +250,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return scheduler;
             }
         }
-        private void SchedulerField(IScheduler value)
+        private void SetScheduler(IScheduler value)
         {
             scheduler = value;
         }
@@ -261,7 +261,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 return credentialsStoreHandle;
             }
         }
-        private void CredentialsStoreHandleField(ICredentialsStore value)
+        private void SetCredentialsStoreHandle(ICredentialsStore value)
         {
             credentialsStoreHandle = value;
         }
@@ -276,7 +276,7 @@ namespace CymeVel.SQLServerDatabaseBackup
             ProfileConfiguration profileConfiguration, string sid,
             IUploadTasksStatistics statistics, ISourceAccessManager accessManager, ICredentialsStore credentialsStore, SmoWrapperFactory smoWrapperFactory, ILoggedUserContext loggedUserContext)
         {
-            LoggedUserContextProperty(loggedUserContext);
+            SetLoggedUserContext(loggedUserContext);
             runExclusive(delegate
             {
                 if (initialized)
@@ -286,22 +286,22 @@ namespace CymeVel.SQLServerDatabaseBackup
             }, delegate
             {
                 this.sid = sid;
-                userQueriesFacadeProperty(userQueriesFacade);
-                CrashRecoveryManagerField(crashRecoveryManager);
-                SynchronizationDatabaseField(synchronizationDatabase);
-                SchedulerField(scheduler);
-                ConnectorField(connector);
-                BackupConfigurationProperty(new DatabaseBackupConfiguration(databaseCreationHandle, connectionProvider, credentialsStore, synchronizationDatabase));
-                OldBackupConfigurationProperty(new DatabaseBackupConfigurationV3(oldDatabaseCreationHandle, new SQLiteConnectionProvider(oldDatabaseCreationHandle.PathToDatabase)));
-                actionsFactoryProperty(actionsFactory);
-                ProfileConfigurationProperty(profileConfiguration);
-                SmoWrapperFactoryField(smoWrapperFactory);
-                SQLServerInfoProperty(new SQLServerInfo(smoWrapperFactory));
-                DbBackupRemoteActionsFactoryField(new DatabaseBackupActionFactory(LoggedUserContext, streamDecoratorFactory, compressionFeature));
-                TasksFactoryProperty(new DatabaseBackupTransferTasksFactory(retryManager, userQueriesFacade, synchronizationDatabase, DbBackupRemoteActionsFactory, actionsFactory, synchronizationHandlesManager, guiProvider, this, statistics, LoggedUserContext));
+                SetUserQueriesFacade(userQueriesFacade);
+                SetCrashRecoveryManager(crashRecoveryManager);
+                SetSynchronizationDatabase(synchronizationDatabase);
+                SetScheduler(scheduler);
+                SetConnector(connector);
+                SetBackupConfiguration(new DatabaseBackupConfiguration(databaseCreationHandle, connectionProvider, credentialsStore, synchronizationDatabase));
+                SetOldBackupConfiguration(new DatabaseBackupConfigurationV3(oldDatabaseCreationHandle, new SQLiteConnectionProvider(oldDatabaseCreationHandle.PathToDatabase)));
+                SetActionsFactory(actionsFactory);
+                SetProfileConfiguration(profileConfiguration);
+                SetSmoWrapperFactory(smoWrapperFactory);
+                SetSQLServerInfo(new SQLServerInfo(smoWrapperFactory));
+                SetDbBackupRemoteActionsFactory(new DatabaseBackupActionFactory(LoggedUserContext, streamDecoratorFactory, compressionFeature));
+                SetTasksFactory(new DatabaseBackupTransferTasksFactory(retryManager, userQueriesFacade, synchronizationDatabase, DbBackupRemoteActionsFactory, actionsFactory, synchronizationHandlesManager, guiProvider, this, statistics, LoggedUserContext));
                 BackupPerformer = new DatabaseBackupPerformer(this, SmoWrapperFactory, tasksManager, statistics, accessManager, TasksFactory, BackupConfiguration, guiProvider, profileConfiguration, credentialsStore, CrashRecoveryManager as global::CrashRecovery.CrashRecoveryManager);
-                BackgroundTaskProperty(new DatabaseBackupChronServant(ProfileConfiguration, BackupConfiguration, tasksManager, TasksFactory, guiProvider, IntervalBetweenBackupChecks, BackupPerformer));
-                CredentialsStoreHandleField(credentialsStore);
+                SetBackgroundTask(new DatabaseBackupChronServant(ProfileConfiguration, BackupConfiguration, tasksManager, TasksFactory, guiProvider, IntervalBetweenBackupChecks, BackupPerformer));
+                SetCredentialsStoreHandle(credentialsStore);
                 initialized = true;
             }, null);
         }
