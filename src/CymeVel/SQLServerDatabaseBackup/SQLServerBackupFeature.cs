@@ -409,7 +409,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                             }
                         }
 
-                        backupInfoId = (long)action.DatabaseBackupId;
+                        backupInfoId = action.DatabaseBackupId;
                     }
                     else
                     {
@@ -426,7 +426,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                             }
                         }
                     }
-                    return (long)backupInfoId.Value;
+                    return backupInfoId.Value;
                 });
         }
 
@@ -441,12 +441,9 @@ namespace CymeVel.SQLServerDatabaseBackup
             if (parameters.AuthenticationType == AuthenticationType.SQLAuthentication)
             {
                 if (parameters.CredentialsId != null)
-                    credentialsId = (long)parameters.CredentialsId;
+                    credentialsId = parameters.CredentialsId;
                 else if (parameters.Login != null && parameters.Password != null)
-                {
-                    int id = CredentialsStoreHandle.SaveCredential(new OrdinaryCredentials(parameters.Login, parameters.Password));
-                    credentialsId = (long)id;
-                }
+                    credentialsId = CredentialsStoreHandle.SaveCredential(new OrdinaryCredentials(parameters.Login, parameters.Password));
                 else
                     credentialsId = null;
             }
@@ -497,10 +494,9 @@ namespace CymeVel.SQLServerDatabaseBackup
                         long? databaseBackupInfoId = databaseUploadInfo.GetElement().DatabaseId;
                         if (databaseBackupInfoId != null)
                         {
-                            var actionsFactory = ActionsFactory;
                             var ids = new List<long>();
                             ids.Add(databaseUploadInfo.GetElement().DatabaseId.Value);
-                            var action = actionsFactory.CreateRemoveAction(ids);
+                            var action = ActionsFactory.CreateRemoveAction(ids);
                             using (var session = Connector.CreateSingleActionSession())
                             {
                                 session.PerformAction(action);
@@ -529,8 +525,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                     throw new InvalidOperationException();
                 }
 
-                long? info = task.BackupInfoIdOnServer;
-                IRemoveDatabaseBackupRemoteAction action = DbBackupRemoteActionsFactory.CreateRemoveDatabaseBackup((ulong)info.Value);
+                IRemoveDatabaseBackupRemoteAction action = DbBackupRemoteActionsFactory.CreateRemoveDatabaseBackup((ulong)task.BackupInfoIdOnServer.Value);
                 using (var session = Connector.CreateSingleActionSession())
                 {
                     session.PerformAction(action);
@@ -568,8 +563,7 @@ namespace CymeVel.SQLServerDatabaseBackup
                 {
                     throw new InvalidOperationException();
                 }
-                long? info = task.BackupInfoIdOnServer;
-                IUpdateDatabaseBackupRemoteAction action = DbBackupRemoteActionsFactory.CreateUpdateDatabaseBackup((ulong)info.Value, maxBackupsLimit);
+                IUpdateDatabaseBackupRemoteAction action = DbBackupRemoteActionsFactory.CreateUpdateDatabaseBackup((ulong)task.BackupInfoIdOnServer.Value, maxBackupsLimit);
                 using (var session = Connector.CreateSingleActionSession())
                 {
                     session.PerformAction(action);
@@ -721,7 +715,7 @@ namespace CymeVel.SQLServerDatabaseBackup
         public void Dispose()
         {
             if (BackupConfiguration != null)
-                ((IDisposable)BackupConfiguration).Dispose();
+                BackupConfiguration.Dispose();
         }
     }
 }

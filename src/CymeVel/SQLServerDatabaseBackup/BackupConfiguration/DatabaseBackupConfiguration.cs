@@ -23,7 +23,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
             ISQLiteConnectionProvider connectionProvider, ICredentialsStore credentialsStore,
             ISynchronizationDatabase synchronizationDatabase)
         {
-            var backupDatabase = (LockableDatabase)creationHandle.LockableDatabase;
+            var backupDatabase = creationHandle.LockableDatabase;
 
             if (!File.Exists(creationHandle.PathToDatabase))
                 throw new Exception("Backup database not exist");
@@ -61,7 +61,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
                 {
                     var credentials = (OrdinaryCredentials)credentialsStore.TryFindCredentials((int)backupTask.CredentialsId.Value);
                     var newCredentials = new OrdinaryCredentials(credentials.User, credentials.Password);
-                    credentialId = (long)this.credentialsStore.SaveCredential(newCredentials);
+                    credentialId = this.credentialsStore.SaveCredential(newCredentials);
                 }
                 var databaseServerTask = new ServerBackupTask(0, backupTask.Server, backupTask.AuthenticationType, backupTask.Login,
                                                         backupTask.Password, backupTask.ScheduleId, backupTask.TargetRemotePath,
@@ -73,7 +73,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
                 backupTask.ScheduleId = 0;
             }
 
-            var task = backupDatabase.PerformDBWriteOperation((IDatabaseLock)null,
+            var task = backupDatabase.PerformDBWriteOperation(null,
                 delegate { return GetDBContext.InsertDatabaseBackupTask(new DatabaseBackupTask(backupTask)); });
 
             return task;
@@ -92,7 +92,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
 
         public IDatabaseServerTask AddServerBackup(IDatabaseServerTask backupTask)
         {
-            return backupDatabase.PerformDBWriteOperation<IDatabaseServerTask>((IDatabaseLock)null,
+            return backupDatabase.PerformDBWriteOperation<IDatabaseServerTask>(null,
                                                           delegate { return GetDBContext.GetOrCreateServerBackupTask(new ServerBackupTask(backupTask)); });
         }
 
@@ -120,14 +120,14 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
 
         public void UpdateTaskData(IDatabaseBackupTask task)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.UpdateDatabaseBackupTask(new DatabaseBackupTask(task)); });
+            backupDatabase.PerformDBWriteOperation(null, () => { GetDBContext.UpdateDatabaseBackupTask(new DatabaseBackupTask(task)); });
         }
 
         public void RemoveTask(IDatabaseBackupTask task)
         {
             try
             {
-                backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () =>
+                backupDatabase.PerformDBWriteOperation(null, () =>
                                                                                           {
                                                                                               GetDBContext.DeleteDatabaseBackupTaskWithServer(new DatabaseBackupTask(task));
                                                                                           });
@@ -140,7 +140,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
 
         public void UpdateLastBackupInfoOnly(IDatabaseBackupTask task)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null,
+            backupDatabase.PerformDBWriteOperation(null,
                                                    delegate { GetDBContext.UpdateDatabaseBackupTaskStatus(new DatabaseBackupTask(task)); });
         }
 
@@ -161,29 +161,29 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
 
         public void SetCompression(IDatabaseBackupTask task, bool compression)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.SetDatabaseBackupTaskCompression(task, compression); });
+            backupDatabase.PerformDBWriteOperation(null, () => { GetDBContext.SetDatabaseBackupTaskCompression(task, compression); });
         }
 
         public void SetEncryption(IDatabaseBackupTask task, bool encryption)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.SetDatabaseBackupTaskEncryption(task, encryption); });
+            backupDatabase.PerformDBWriteOperation(null, () => { GetDBContext.SetDatabaseBackupTaskEncryption(task, encryption); });
         }
 
         public void UpdateServerBackupTask(IDatabaseServerTask task)
         {
-            backupDatabase.PerformDBWriteOperation((IDatabaseLock)null, () => { GetDBContext.UpdateServerBackupTask(task as ServerBackupTask); });
+            backupDatabase.PerformDBWriteOperation(null, () => { GetDBContext.UpdateServerBackupTask(task as ServerBackupTask); });
         }
 
         public IDatabaseServerTask GetServerTask(string serverName)
         {
-            var allServerTaks = GetDBContext.GetServerBackupTasksByServer(serverName);
-            return allServerTaks.Count > 0? allServerTaks.First() : null;
+            var allServerTasks = GetDBContext.GetServerBackupTasksByServer(serverName);
+            return allServerTasks.Count > 0? allServerTasks.First() : null;
         }
 
         public ICollection<IDatabaseServerTask> GetAllServerTasks()
         {
-            var allServerTaks = GetDBContext.GetAllServerBackupTasks();
-            return allServerTaks.Select(n => (IDatabaseServerTask)n).ToList();
+            var allServerTasks = GetDBContext.GetAllServerBackupTasks();
+            return allServerTasks.Select(n => (IDatabaseServerTask)n).ToList();
         }
         #endregion //IDatabaseBackupConfiguration
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DatabaseCommonTools;
 using CymeVel.DatabaseCommon;
 using CymeVel.DatabaseCommon.Schedule;
@@ -40,7 +41,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
         public DatabaseBackupConfigurationV3(LocalDatabaseCreationHandle creationHandle,
             ISQLiteConnectionProvider connectionProvider)
         {
-            _lockableDatabase = (LockableDatabase)creationHandle.LockableDatabase;
+            _lockableDatabase = creationHandle.LockableDatabase;
             // The database is prepared only if its file exists.
             if (System.IO.File.Exists(creationHandle.PathToDatabase))
             {    
@@ -172,7 +173,7 @@ namespace CymeVel.SQLServerDatabaseBackup.BackupConfiguration
                 return new System.Collections.Generic.List<IDatabaseBackupTask>();
             }
             var items = GetDatabaseBackupConfiguration().GetAllDatabaseBackupTasksTransactional();
-            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(items, item => item as IDatabaseBackupTask));
+            return items.Select(item => item as IDatabaseBackupTask).ToList();
         }
 
 

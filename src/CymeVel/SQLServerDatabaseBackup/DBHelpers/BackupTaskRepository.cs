@@ -66,8 +66,6 @@ internal sealed class BackupTaskRepository
         BindField(cmd, BackupTaskColumn.AuthenticationType, 
             serverBackupTask.AuthenticationType == CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces.AuthenticationType.Password);
         BindField(cmd, BackupTaskColumn.TargetRemotePath, serverBackupTask.TargetRemotePath.FullPath);
-        BindField(cmd, BackupTaskColumn.AuthenticationType,
-            serverBackupTask.AuthenticationType == CymeVelCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces.AuthenticationType.Password);
         BindField(cmd, BackupTaskColumn.MaxIncrementalBackupsAmount, serverBackupTask.MaxIncrementalBackupsAmount);
         BindField(cmd, BackupTaskColumn.Compression, serverBackupTask.Compression);
         BindField(cmd, BackupTaskColumn.Encryption, serverBackupTask.Encrypted);
@@ -80,16 +78,14 @@ internal sealed class BackupTaskRepository
 
     public static void BuildInsertCommand(SQLiteCommand cmd)
     {
-        BackupTaskColumn cols;
         InsertCommandBuilder builder = new InsertCommandBuilder(TableName);
         foreach (BackupTaskColumn field in TableData.Keys)
         {
-            cols = field;
-            if (cols == BackupTaskColumn.TaskId)
+            if (field == BackupTaskColumn.TaskId)
             {
                 continue;
             }
-            TableAttributeData attrData = TableData[cols];
+            TableAttributeData attrData = TableData[field];
             builder.AddParameter(attrData.Name, attrData.DatabaseType);
         }
         builder.BuildCommand(cmd);
@@ -124,16 +120,14 @@ internal sealed class BackupTaskRepository
 
     public static void BuildUpdateCommand(SQLiteCommand cmd)
     {
-        BackupTaskColumn cols;
         UpdateCommandBuilder builder = new UpdateCommandBuilder(TableName);
         foreach (BackupTaskColumn field in TableData.Keys)
         {
-            cols = field;
-            if (cols == BackupTaskColumn.TaskId)
+            if (field == BackupTaskColumn.TaskId)
             {
                 continue;
             }
-            TableAttributeData attrData = TableData[cols];
+            TableAttributeData attrData = TableData[field];
             builder.AddParameter(attrData.Name, attrData.DatabaseType);
         }
 
@@ -143,11 +137,11 @@ internal sealed class BackupTaskRepository
         builder.BuildCommand(cmd);
     }
 
-    public static int UpdateTask(SQLiteCommand cmd, ServerBackupTask remote)
+    public static int UpdateTask(SQLiteCommand cmd, ServerBackupTask serverBackupTask)
     {
-        BindTask(cmd, remote);
+        BindTask(cmd, serverBackupTask);
         TableAttributeData attrData = TableData[BackupTaskColumn.Server];
-        CommandBuilder.GetParameter(cmd, attrData.Name).Value = remote.Server;
+        CommandBuilder.GetParameter(cmd, attrData.Name).Value = serverBackupTask.Server;
         return cmd.ExecuteNonQuery();
     }
 
@@ -160,7 +154,7 @@ internal sealed class BackupTaskRepository
         string username = CommonDBHelpers.ConvertDBValue<string>(dataReader[TableData[BackupTaskColumn.Username].Name]);
         string password = CommonDBHelpers.ConvertDBValue<string>(dataReader[TableData[BackupTaskColumn.Password].Name]); 
         CymeVelVisualRemotePath remotePath = CymeVelVisualRemotePath.Wrap(CommonDBHelpers.ConvertDBValue<string>(dataReader[TableData[BackupTaskColumn.TargetRemotePath].Name]));
-        UInt32 scheduleGranularity = (UInt32)CommonDBHelpers.ConvertDBValue<Int64>(dataReader[TableData[BackupTaskColumn.MaxIncrementalBackupsAmount].Name]);
+        UInt32 maxIncrementalBackupsAmount = (UInt32)CommonDBHelpers.ConvertDBValue<Int64>(dataReader[TableData[BackupTaskColumn.MaxIncrementalBackupsAmount].Name]);
         Boolean compression = ConversionHelper.LongToBool(long.Parse(dataReader[TableData[BackupTaskColumn.Compression].Name].ToString()));
         Boolean encryption = ConversionHelper.LongToBool(long.Parse(dataReader[TableData[BackupTaskColumn.Encryption].Name].ToString()));
         Boolean addDbs = CommonDBHelpers.ConvertDBValue<bool>(dataReader[TableData[BackupTaskColumn.AddDBs].Name]);
@@ -175,9 +169,8 @@ internal sealed class BackupTaskRepository
         }
 
 
-        ServerBackupTask remote = new ServerBackupTask(taskId, serverName, authenticationType, username, password, scheduleId, remotePath, scheduleGranularity,  compression, encryption, addDbs,
+        return new ServerBackupTask(taskId, serverName, authenticationType, username, password, scheduleId, remotePath, maxIncrementalBackupsAmount,  compression, encryption, addDbs,
                                                        updateScheduleId, updateFilterId, maxBackupsOnServer, credentialsId);
-        return remote;
     }
 
     public static void BuildSelectAllCommand(SQLiteCommand cmd)
@@ -200,10 +193,10 @@ internal sealed class BackupTaskRepository
         builder.BuildCommand(cmd);
     }
 
-    internal static Int32 DeleteByServer(SQLiteCommand cmd, string remoteName)
+    internal static Int32 DeleteByServer(SQLiteCommand cmd, string serverName)
     {
         TableAttributeData attrData = TableData[BackupTaskColumn.Server];
-        CommandBuilder.GetParameter(cmd, attrData.Name).Value = remoteName;
+        CommandBuilder.GetParameter(cmd, attrData.Name).Value = serverName;
         return cmd.ExecuteNonQuery();
     }
 }

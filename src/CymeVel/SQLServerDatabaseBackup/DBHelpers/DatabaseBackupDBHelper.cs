@@ -154,14 +154,12 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
     {
         return PerformSimpleDatabaseAction((con) =>
                     {
-                        DatabaseBackupTask result;
                         using (SQLiteCommand cmd = con.CreateCommand())
                         {
                             WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareInsertCommand(cmd);
                             WelvoDor.DBHelpers.DatabaseBackupDBH.PerformInsertCommand(cmd, task);
-                            result = task;
                         }
-                        return result;
+                        return task;
                     });
 
     }
@@ -175,13 +173,11 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
     {
         return PerformSimpleDatabaseAction((con) =>
         {
-            int result;
             using (SQLiteCommand cmd = con.CreateCommand())
             {
                 WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareUpdateCommand(cmd);
-                result = WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateCommand(cmd, task);
+                return WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateCommand(cmd, task);
             }
-            return result;
         });
     }
     
@@ -194,13 +190,11 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
     {
         return PerformSimpleDatabaseAction((con) =>
         {
-            int result;
             using (SQLiteCommand cmd = con.CreateCommand())
             {
                 WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareUpdateStatusCommand(cmd);
-                result = WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateStatusCommand(cmd, task);
+                return WelvoDor.DBHelpers.DatabaseBackupDBH.PerformUpdateStatusCommand(cmd, task);
             }
-            return result;
         });
     }
 
@@ -208,13 +202,11 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
     {
         int result = PerformSimpleDatabaseAction((con) =>
         {
-            int taskResult;
             using (SQLiteCommand cmd = con.CreateCommand())
             {
                 WelvoDor.DBHelpers.DatabaseBackupDBH.PrepareDeleteByIdCommand(cmd);
-                taskResult = WelvoDor.DBHelpers.DatabaseBackupDBH.PerformDeleteByIdCommand(cmd, task.BackupTaskId);
+                return WelvoDor.DBHelpers.DatabaseBackupDBH.PerformDeleteByIdCommand(cmd, task.BackupTaskId);
             }
-            return taskResult;
         });
 
         if (GetDatabaseBackupTasksByServer(task.Server).Any() == false)
@@ -321,14 +313,12 @@ internal sealed class DatabaseBackupDBHelper : SQLiteActionPerformerHelper
 
         return PerformSimpleDatabaseAction((con) =>
         {
-            ServerBackupTask result;
             using (SQLiteCommand cmd = con.CreateCommand())
             {
                 BackupTaskRepository.BuildInsertCommand(cmd);
                 BackupTaskRepository.InsertTask(cmd, task);
-                result = task;
             }
-            return result;
+            return task;
         });
 
     }

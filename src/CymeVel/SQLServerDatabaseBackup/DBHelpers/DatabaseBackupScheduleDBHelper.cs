@@ -59,7 +59,7 @@ internal sealed class DatabaseBackupScheduleDBHelper : BaseScheduleDBHelper<DBBa
     /// <returns></returns>
     private SQLiteParameter GetParameter(SQLiteCommand cmd,DBBackupScheduleAttribute scope)
     {
-        return CommandBuilder.GetParameter((SQLiteCommand)cmd, m_DBBackupScheduleAttributesDictionary[scope].Name);
+        return CommandBuilder.GetParameter(cmd, m_DBBackupScheduleAttributesDictionary[scope].Name);
     }
 
 

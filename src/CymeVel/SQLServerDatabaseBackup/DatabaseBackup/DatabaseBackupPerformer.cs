@@ -165,8 +165,6 @@ namespace CymeVel.SQLServerDatabaseBackup.DatabaseBackup
             Action<ITransferGroup> action
         )
         {
-            IUploadTasksStatistics statistics = _systemUploadStatistics;
-
             ISourceConnection sourceConnection = _accessManager.CreateConnection(CymeVelLocalPath.Wrap(_profileConfiguration.TemporaryPath).Combine(taskCofiguration.TemporaryLocalPath));
 
             ITransferGroupPreparingHandle groupPreparingHandle;
@@ -174,16 +172,16 @@ namespace CymeVel.SQLServerDatabaseBackup.DatabaseBackup
             {
                 if (taskCofiguration.BackupInfoIdOnServer.HasValue)
                 {
-                    transferGroup = statistics.FindDbTransferGroup(taskCofiguration.BackupInfoIdOnServer.Value, out groupPreparingHandle);
+                    transferGroup = _systemUploadStatistics.FindDbTransferGroup(taskCofiguration.BackupInfoIdOnServer.Value, out groupPreparingHandle);
                     if (transferGroup == null || groupPreparingHandle == null)
                     {
-                        transferGroup = statistics.CreateDbTransferGroup(taskCofiguration.BackupInfoIdOnServer.Value, sourceConnection, guiCtx);
+                        transferGroup = _systemUploadStatistics.CreateDbTransferGroup(taskCofiguration.BackupInfoIdOnServer.Value, sourceConnection, guiCtx);
                         groupPreparingHandle = transferGroup.CreatePreparingHandle();
                     }
                 }
                 else
                 {
-                    transferGroup = statistics.CreateTransferGroup(sourceConnection, guiCtx);
+                    transferGroup = _systemUploadStatistics.CreateTransferGroup(sourceConnection, guiCtx);
                     groupPreparingHandle = transferGroup.CreatePreparingHandle();
                 }
             }

@@ -7,24 +7,22 @@ internal sealed class PathNormalizationUpgradeModule : IDatabaseUpgradeModule
 {
     public void RunUpgrade(SQLiteConnection connection)
     {
-        Dictionary<int, string> segments;
+        var segments = new Dictionary<int, string>();
 
         using (SQLiteCommand command = connection.CreateCommand())
         {
             command.CommandText = "SELECT * FROM Segments;";
 
-            var segmentsLocal = new Dictionary<int, string>();
             using (SQLiteDataReader reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
                     if (reader.GetString(8).Contains(@"\"))
                     {
-                        segmentsLocal.Add(reader.GetInt32(0), reader.GetString(8).Split(new[] { '\\' }).Last());
+                        segments.Add(reader.GetInt32(0), reader.GetString(8).Split(new[] { '\\' }).Last());
                     }
                 }
             }
-            segments = segmentsLocal;
         }
         foreach (var segmentid in segments.Keys)
         {

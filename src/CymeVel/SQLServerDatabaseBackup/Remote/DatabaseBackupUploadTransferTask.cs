@@ -138,12 +138,10 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
 
     public override ICrashRecoveryInfo CreateNewRecoveryInfo()
     {
-        ICrashRecoveryInfo newRecoveryInfo = new DatabaseBackupUploadTransferTaskRecoveryInfo(this,
+        return new DatabaseBackupUploadTransferTaskRecoveryInfo(this,
             backupOptions: null,
             sqlServerBackupFeature: this._sqlServerBackupFeature,
             transferGroupId: TransferGroup.TransferGroupId);
-
-        return newRecoveryInfo;
     }
 
     public override void OnRemovedFromQueue(bool transferOmitted)

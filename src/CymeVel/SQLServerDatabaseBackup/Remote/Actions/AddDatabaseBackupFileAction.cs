@@ -87,6 +87,6 @@ internal sealed class AddDatabaseBackupFileAction : AddFileRemoteAction
 	/// <returns>Пакет данных для инициализации процесса резервного копирования (только для резервных копий).</returns>
 	protected sealed override UploadRequestPackage GenerateInitPackage()
 	{
-		return new AddDatabaseBackupFilePackage(ParentId, FileName, FileSize, _localModificationDate, _attributes, _contentType, (byte)(int)RemoteFileDescription.Encryption, BackupInfoIdOnServer, TypeDatabaseBackup, BackupComment);
+		return new AddDatabaseBackupFilePackage(ParentId, FileName, FileSize, _localModificationDate, _attributes, _contentType, (byte)RemoteFileDescription.Encryption, BackupInfoIdOnServer, TypeDatabaseBackup, BackupComment);
 	}
 }
