@@ -145,8 +145,8 @@ namespace CymeVel.SqlServerStandIn
 
         private static decimal? ReadLsn(string database)
         {
-            string lsn = database + LsnExtension;
-            return File.Exists(lsn) ? decimal.Parse(File.ReadAllText(lsn), CultureInfo.InvariantCulture) : (decimal?)null;
+            string lsnPath = database + LsnExtension;
+            return File.Exists(lsnPath) ? decimal.Parse(File.ReadAllText(lsnPath), CultureInfo.InvariantCulture) : (decimal?)null;
         }
     }
 }

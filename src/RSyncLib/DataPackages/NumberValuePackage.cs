@@ -10,7 +10,7 @@ namespace RSyncLib.DataPackages
     {
         public NumberValuePackage(long value) : base(PackageType.NumberValue)
         {
-            DataSize = value;
+            Value = value;
         }
 
         /// <summary>
@@ -23,11 +23,11 @@ namespace RSyncLib.DataPackages
         /// <summary>
         /// The number.
         /// </summary>
-        public long DataSize { get; private set; }
+        public long Value { get; private set; }
 
         protected override void WriteFields(BinaryWriter writer)
         {
-            writer.Write(DataSize);
+            writer.Write(Value);
         }
     }
 }

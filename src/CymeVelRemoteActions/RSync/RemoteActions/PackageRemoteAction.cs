@@ -28,7 +28,7 @@ namespace CymeVelRemoteActions.RSync.RemoteActions
             pOS.SendPackage(request);
             if (answersNumber)
             {
-                Number = new NumberValuePackage(pOS.ReadPackage()).DataSize;
+                Number = new NumberValuePackage(pOS.ReadPackage()).Value;
             }
         }
     }

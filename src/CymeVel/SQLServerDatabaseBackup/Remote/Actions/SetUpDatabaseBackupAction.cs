@@ -90,6 +90,6 @@ internal sealed class SetUpDatabaseBackupAction : RSyncRemoteAction, ISetUpDatab
 
 		// Читаем в ответ уникальный идентфикатор бекапа базы.
         NumberValuePackage databaseBackupIdPackage = new NumberValuePackage(pOS.ReadPackage());
-        DatabaseBackupId = databaseBackupIdPackage.DataSize;
+        DatabaseBackupId = databaseBackupIdPackage.Value;
 	}
 }
