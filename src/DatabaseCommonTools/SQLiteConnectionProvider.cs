@@ -17,7 +17,15 @@ namespace DatabaseCommonTools
         public SQLiteConnection CreateConnection()
         {
             SQLiteConnection connection = new SQLiteConnection(_connectionString);
-            connection.Open();
+            try
+            {
+                connection.Open();
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
             return connection;
         }
     }

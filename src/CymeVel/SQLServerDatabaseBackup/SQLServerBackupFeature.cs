@@ -459,6 +459,9 @@ namespace CymeVel.SQLServerDatabaseBackup
                 if (gate == null)
                 {
                     Utils.Logger.WriteText(LoggedUserContext, string.Format(Resources.Messages.DatabaseOperationInProgress, parameters.ServerName, databaseName));
+                    if (credentialsId != null && parameters.CredentialsId == null)
+                        CredentialsStoreHandle.DeleteCredentials((int)credentialsId.Value);
+                    handle.Remove();
                     return;
                 }
                 newTask = EnsureTask(newTask);

@@ -108,7 +108,7 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
         var localDatabaseBackupFileInfo = new FileInfo(LocalPath.FullPath);
         LastModificationTime = File.GetLastWriteTime(localDatabaseBackupFileInfo.FullName);
 
-        var stream = File.Open(localDatabaseBackupFileInfo.FullName, FileMode.Open);
+        var stream = File.Open(localDatabaseBackupFileInfo.FullName, FileMode.Open, FileAccess.Read, FileShare.Read);
 
         return _dbBackupRemoteActionsFactory.CreateAddDatabaseBackupAction(fileSystemParentId, RemotePath.GetFileName(), Size, localDatabaseBackupFileInfo.LastWriteTime, (byte)CymeVelCommon.Extensions.FileAttributesToSbyte(FileAttributes.Archive), CymeVelCommon.Extensions.GetMimeType(localDatabaseBackupFileInfo.FullName), stream, RemoteFileDescription, BackupInfoIDOnServer, BackupComment, BackupType);
     }
@@ -128,7 +128,7 @@ internal sealed class DatabaseBackupUploadTransferTask : BaseUploadTransferTask,
         bool selectedDLRa)
     {
         var localDatabaseBackupFileInfo = new FileInfo(LocalPath.FullPath);
-        var stream = File.Open(localDatabaseBackupFileInfo.FullName, FileMode.Open);
+        var stream = File.Open(localDatabaseBackupFileInfo.FullName, FileMode.Open, FileAccess.Read, FileShare.Read);
         LastModificationTime = File.GetLastWriteTime(localDatabaseBackupFileInfo.FullName);
         return _remoteActionsAbstractFactory.CreateOverwriteFileRemoteAction((long)existed.DatabaseId, localDatabaseBackupFileInfo.LastWriteTime,
             (byte)CymeVelCommon.Extensions.FileAttributesToSbyte(localDatabaseBackupFileInfo.Attributes), selectedDLRa,

@@ -54,7 +54,7 @@ namespace CymeVel.SQLServerDatabaseBackup.UI
             List<String> serverNames = new List<string>();
             try
             {
-                RegistryKey keyLocal = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Microsoft SQL Server\\");
+                using RegistryKey keyLocal = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Microsoft SQL Server\\");
                 String[] instanceNames = (String[])keyLocal.GetValue("InstalledInstances");
                 if ((instanceNames == null) || (instanceNames.Length == 0))
                 {
